@@ -1,0 +1,11 @@
+namespace ObreRo.Enums
+{
+    /// <summary>
+    /// How a question's attachment is shown.
+    /// </summary>
+    public enum QuestionFileViewType
+    {
+        Image,
+        File,
+    }
+}

@@ -1,0 +1,32 @@
+namespace ObreRo.Views {
+    
+    
+    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
+    public partial class Header : global::RedCorners.Forms.ContentView2 {
+        
+        public bool Transparent {
+            get { return (bool)GetValue(TransparentProperty); }
+            set { SetValue(TransparentProperty, value); }
+        }
+        
+        public global::Xamarin.Forms.Command MoreCommand {
+            get { return (global::Xamarin.Forms.Command)GetValue(MoreCommandProperty); }
+            set { SetValue(MoreCommandProperty, value); }
+        }
+        
+        public Header() {
+            InitializeComponent();
+        }
+        
+        public static readonly global::Xamarin.Forms.BindableProperty TransparentProperty = global::Xamarin.Forms.BindableProperty.Create("Transparent", typeof(bool), typeof(global::ObreRo.Views.Header), ((object)(true)), defaultBindingMode: global::Xamarin.Forms.BindingMode.OneWay, propertyChanged: (bindable, oldVal, newVal) => {
+            if (bindable is global::RedCorners.Forms.ContentView2 path && newVal is bool transparent) {
+                if (!(transparent)) {
+                    object accent;
+                    path.BackgroundColor = ((global::Xamarin.Forms.Application.Current.Resources.TryGetValue("Accent2", out accent)) ? ((global::Xamarin.Forms.Color)(accent)) : global::Xamarin.Forms.Color.White);
+                }
+            }
+        });
+        
+        public static readonly global::Xamarin.Forms.BindableProperty MoreCommandProperty = global::Xamarin.Forms.BindableProperty.Create("MoreCommand", typeof(global::System.Windows.Input.ICommand), typeof(global::ObreRo.Views.Header), defaultValue: default(global::System.Windows.Input.ICommand), defaultBindingMode: global::Xamarin.Forms.BindingMode.OneWay);
+    }
+}

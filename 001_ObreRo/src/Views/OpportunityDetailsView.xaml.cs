@@ -1,0 +1,18 @@
+using RedCorners.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ObreRo.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class OpportunityDetailsView : ContentView2
+    {
+        /// <summary>
+        /// Builds the view from its compiled XAML, so markup errors surface at build time.
+        /// </summary>
+        public OpportunityDetailsView()
+        {
+            // Must run first; named elements from the markup are null until it returns.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace RalviRix.Interfaces.Enums
+{
+	/// <summary>
+	/// Explicit values are stored; append new types with new numbers.
+	/// </summary>
+	public enum ProjectType
+	{
+		FixedDate = 0,
+		Ongoing = 1,
+		LimitedRegistration = 2,
+		RepeatingSchedule = 3,
+		LongTerm = 4
+	}
+}
