@@ -12,6 +12,8 @@ namespace RalviRix.Interfaces
         CommentAdded = 1,
         [Display(Name = "Story submitted")]
         StorySubmitted = 2,
+        Discussions = CommentAdded,
+        Stories = StorySubmitted,
     }
     /// <summary>
     /// Push services a device may register with; values are stored, so keep existing numbers.
@@ -29,6 +31,8 @@ namespace RalviRix.Interfaces
         /// <summary>
         /// Numbered 9, not 7, leaving a gap; do not renumber.
         /// </summary>
-        FcmV1 = 9
+        FcmV1 = 9,
+        iOS = Apns,
+        Android = Fcm
     }
 }

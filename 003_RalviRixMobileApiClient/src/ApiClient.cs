@@ -66,7 +66,7 @@ namespace RalviRix.Mobile.Api.Client
         /// a non-blank token. Any other 200 result is returned unchanged without affecting the
         /// current session. A non-200 status throws ApiException.
         /// </summary>
-        public async Task<LoginResultDTO> BELVONEXLoginAsync(LoginDTO model)
+        public async Task<LoginResultDTO> SECCLoginAsync(LoginDTO model)
 		{
 			var response = await RequestAsync("v1/account/belvonex/login", Method.POST, model);
 
@@ -145,7 +145,7 @@ namespace RalviRix.Mobile.Api.Client
             return await RequestAsync<LoginSMSResultDTO>("v1/account/belvonex/smslogin", Method.POST, model);
 		}
 
-		public async Task<CreateAccountResultDTO> BELVONEXCreateAccountAsync(CreateAccountDTO model)
+		public async Task<CreateAccountResultDTO> SECCCreateAccountAsync(CreateAccountDTO model)
 		{
             return await RequestAsync<CreateAccountResultDTO>("v1/account/belvonex/createaccount", Method.POST, model);
 		}
@@ -174,7 +174,7 @@ namespace RalviRix.Mobile.Api.Client
             return result;
         }
 
-        public async Task<bool> BELVONEXConfirmEmailAsync(ConfirmEmailDTO model)
+        public async Task<bool> SECCConfirmEmailAsync(ConfirmEmailDTO model)
 		{
 			var response = await RequestAsync("v1/account/belvonex/confirmemail", Method.POST, model);
 
@@ -722,8 +722,9 @@ namespace RalviRix.Mobile.Api.Client
         #endregion
 
         #region Stories
-        public async Task<PagedListResult<StoryDTO>> StoriesAsync(int? projectId = null, int? pageSize = null, int? page = null)
+        public async Task<PagedListResult<StoryDTO>> StoriesAsync(int? projectId = null, int? pageSize = null, int? page = null, int? limit = null)
         {
+            pageSize ??= limit;
             return await RequestAsync<PagedListResult<StoryDTO>>($"v1/stories", buildRequest: request =>
             {
                 if (projectId.HasValue) request.AddQueryParameter("projectId", projectId.ToString());

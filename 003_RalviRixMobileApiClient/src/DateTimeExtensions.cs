@@ -6,7 +6,7 @@ namespace RalviRix.Mobile.Api.Client
 		/// <returns>The long display date.</returns>
 		/// <param name="startDate">Start date.</param>
 		/// <param name="endDate">End date.</param>
-		public static string GetLongDisplayDate(DateTime? startDate, DateTime? endDate)
+		public static string GetLongDisplayDate(this DateTime? startDate, DateTime? endDate)
         {
             if (!startDate.HasValue) return "TBD";
             // Always empty, so each result ends with a trailing space.
@@ -24,7 +24,7 @@ namespace RalviRix.Mobile.Api.Client
             return $"{startDate.Value.ToString("MMM d yyyy h:mm tt")} - {endDate.Value.ToString("MMM d yyyy h:mm tt")} {timeZone}";
         }
 
-        public static string GetDisplayTimeRange(DateTime? startDate, DateTime? endDate)
+        public static string GetDisplayTimeRange(this DateTime? startDate, DateTime? endDate)
         {
             if (!startDate.HasValue) return "TBD";
             // Uses a padded 12-hour time, e.g. 9:05 shows as "09:05 AM".
@@ -35,7 +35,7 @@ namespace RalviRix.Mobile.Api.Client
             return result;
         }
 
-        public static string GetDisplayDateRange(DateTime? startDate, DateTime? endDate)
+        public static string GetDisplayDateRange(this DateTime? startDate, DateTime? endDate)
         {
             if (!startDate.HasValue) return "TBD";
             var result = startDate.Value.ToString("dd/MM");
@@ -50,7 +50,7 @@ namespace RalviRix.Mobile.Api.Client
             return result;
         }
 
-        public static string GetLongDisplayDateRange(DateTime? startDate, DateTime? endDate)
+        public static string GetLongDisplayDateRange(this DateTime? startDate, DateTime? endDate)
         {
             if (!startDate.HasValue) return "TBD";
             var result = startDate.Value.ToString("MMM dd");
@@ -58,9 +58,9 @@ namespace RalviRix.Mobile.Api.Client
             {
                 if (endDate.Value.Date != startDate.Value.Date)
                 {
-                    // Same month drops the end month name, e.g. "Mar 03-07, 2024"; otherwise "Mar
+                    // Same month and year drops the end month name, e.g. "Mar 03-07, 2024"; otherwise "Mar
                     // 30-Apr 02, 2024". The year shows only after the end date.
-                    result = $"{result}-{(endDate.Value.Month == startDate.Value.Month ? endDate.Value.ToString("dd, yyyy") : endDate.Value.ToString("MMM dd, yyyy"))}";
+                    result = $"{result}-{(endDate.Value.Month == startDate.Value.Month && endDate.Value.Year == startDate.Value.Year ? endDate.Value.ToString("dd, yyyy") : endDate.Value.ToString("MMM dd, yyyy"))}";
                 }
             }
             return result;

@@ -9,7 +9,9 @@ namespace RalviRix.Mobile.Models
         InvalidUsernameOrPassword,
         EmailUnconfirmed,
         AccountLocked,
-        OtherError = 9
+        ResetPassword = 4,
+        OtherError = 9,
+        InvalidCredentials = InvalidUsernameOrPassword
     }
 
     /// <summary>
@@ -21,6 +23,8 @@ namespace RalviRix.Mobile.Models
         PhoneNumberNotFound,
         MoreThanOnePhoneNumberFound,
         InvalidAge,
-        OtherError = 9
+        ResetPassword = 4,
+        OtherError = 9,
+        InvalidPhoneNumber = PhoneNumberNotFound
     }
 }

@@ -9,6 +9,10 @@ namespace RalviRix.Interfaces.Enums
 
         Past = 1,
 
-        Custom = 2
+        Custom = 2,
+
+        ANY = Upcoming,
+
+        RANGE = Custom
     }
 }

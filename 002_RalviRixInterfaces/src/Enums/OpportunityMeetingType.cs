@@ -9,6 +9,12 @@ namespace RalviRix.Interfaces.Enums
 
         Physical = 1,
 
-        Virtual = 2
+        Virtual = 2,
+
+        Hybrid = 3,
+
+        AnyType = All,
+
+        InPerson = Physical
     }
 }

@@ -9,6 +9,14 @@ namespace RalviRix.Interfaces.Enums
 		Ongoing = 1,
 		LimitedRegistration = 2,
 		RepeatingSchedule = 3,
-		LongTerm = 4
+		LongTerm = 4,
+		Trip = 5,
+		Fixed = FixedDate,
+		OpenEnrollment = Ongoing,
+		Repeating = RepeatingSchedule,
+		RepeatingTimeSlot = RepeatingSchedule,
+		Recurring = RepeatingSchedule,
+		Schedule = RepeatingSchedule,
+		SignUp = RepeatingSchedule
 	}
 }

@@ -43,6 +43,37 @@ namespace RalviRix.Interfaces.Enums
 		[Description("Passport Information")]
 		Passport = 13,
 		[Description("Parent/Guardian Email")]
-		ParentEmail = 14
+		ParentEmail = 14,
+		/// <summary>
+		/// 15 and up are new types; the names after them are the app's names for the types above.
+		/// </summary>
+		File = 15,
+		Checkboxes = 16,
+		Phone = 17,
+		Number = 18,
+		Date = 19,
+		DateTime = 20,
+		IndentifyCorrectValue = 21,
+		Text = TextBox,
+		TextSingleLine = TextBox,
+		TextMultiLine = TextArea,
+		Paragraph = TextArea,
+		Select = DropDown,
+		Dropdown = DropDown,
+		SingleSelect = DropDown,
+		MultipleChoice = RadioList,
+		RadioButtons = RadioList,
+		Multiselect = CheckboxList,
+		MultiSelect = CheckboxList,
+		CheckBoxes = CheckboxList,
+		SectionBreak = Section,
+		HtmlBreak = Section,
+		FileUploadGeneral = FileUpload,
+		Header = Page,
+		PageHeader = Page,
+		PageTitle = Page,
+		Title = Page,
+		PassportPhoto = Passport,
+		Integer = Number
 	}
 }

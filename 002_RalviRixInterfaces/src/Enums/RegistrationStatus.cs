@@ -13,5 +13,8 @@ namespace RalviRix.Interfaces.Enums
 		Cancelled = 2,
 		Draft = 3,
 		Declined = 4,
+		Completed = 5,
+		Pending = WaitingApproval,
+		Canceled = Cancelled
 }
 }

@@ -9,6 +9,10 @@ namespace RalviRix.Interfaces.Enums
 		Active,
 		Renewing,
 		Expired,
-		DontHave
+		DontHave,
+		HaveActivePassport = Active,
+		WaitingRenewal = Renewing,
+		HaveExpired = Expired,
+		NoPassportWaitingApplication = DontHave
 	}
 }

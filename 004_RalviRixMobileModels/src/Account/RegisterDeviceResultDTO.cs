@@ -3,11 +3,11 @@ using System;
 namespace RalviRix.Mobile.Models.Account
 {
     /// <summary>
-    /// Built only through Success or Error, since every setter is private.
+    /// Built through Success or Error; public setters let the client read the server's answer.
     /// </summary>
     public class RegisterDeviceResultDTO
     {
-        public Guid RegistrationGuid { get; private set; }
+        public Guid RegistrationGuid { get; set; }
         
         /// <summary>
         /// On success ErrorMessage stays null.
@@ -33,7 +33,7 @@ namespace RalviRix.Mobile.Models.Account
             };
         }
 
-        public string ErrorMessage { get; private set; }
-        public bool IsSuccess { get; private set; }
+        public string ErrorMessage { get; set; }
+        public bool IsSuccess { get; set; }
     }
 }

@@ -1,7 +1,7 @@
 namespace RalviRix.Mobile.Models.Account
 {
     /// <summary>
-    /// Built only through Success or Error; Success leaves ErrorMessage null.
+    /// Built through Success or Error; Success leaves ErrorMessage null.
     /// </summary>
     public class RemoveDeviceResultDTO
     {
@@ -22,7 +22,7 @@ namespace RalviRix.Mobile.Models.Account
             };
         }
 
-        public string ErrorMessage { get; private set; }
-        public bool IsSuccess { get; private set; }
+        public string ErrorMessage { get; set; }
+        public bool IsSuccess { get; set; }
     }
 }

@@ -1,0 +1,7 @@
+namespace RalviRix.Mobile.Models
+{
+    public class ConfirmEmailDTO
+    {
+        public string Code { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace RalviRix.Mobile.Models
+{
+    public class ForgotPasswordDTO
+    {
+        public string EmailAddress { get; set; }
+    }
+}

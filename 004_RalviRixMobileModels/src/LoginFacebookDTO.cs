@@ -1,0 +1,8 @@
+namespace RalviRix.Mobile.Models
+{
+    public class LoginFacebookDTO
+    {
+        public string FacebookId { get; set; }
+        public string AccessToken { get; set; }
+    }
+}

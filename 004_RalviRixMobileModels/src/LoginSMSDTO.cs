@@ -1,0 +1,7 @@
+namespace RalviRix.Mobile.Models
+{
+    public class LoginSMSDTO
+    {
+        public string PhoneNumber { get; set; }
+    }
+}

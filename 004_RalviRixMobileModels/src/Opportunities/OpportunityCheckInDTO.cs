@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace RalviRix.Mobile.Models.Opportunities
+{
+    public class OpportunityCheckInDTO
+    {
+        public List<OpportunityCheckInUserDTO> Users { get; set; }
+    }
+}

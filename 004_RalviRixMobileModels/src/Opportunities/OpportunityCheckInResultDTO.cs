@@ -1,0 +1,9 @@
+namespace RalviRix.Mobile.Models.Opportunities
+{
+    /// <summary>
+    /// Carries only the shared success and error result fields.
+    /// </summary>
+    public class OpportunityCheckInResultDTO : SimpleApiResultDTO
+    {
+    }
+}

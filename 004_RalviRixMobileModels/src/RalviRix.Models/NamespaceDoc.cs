@@ -1,0 +1,9 @@
+namespace RalviRix.Models
+{
+    /// <summary>
+    /// The app imports this namespace but uses no type from it; this keeps the import valid.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}
