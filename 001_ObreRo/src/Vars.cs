@@ -1,4 +1,4 @@
-using ObreRo.Common;
+using OneAtATime.Common;
 using Xamarin.Forms;
 
 namespace ObreRo
@@ -32,8 +32,9 @@ namespace ObreRo
 
         /// <summary>
         /// Read when the client is built, so a server change needs a restart to take effect.
+        /// OBRERO_API_URL, when set, points the app at another server (e.g. the local stand-in).
         /// </summary>
-        public static string ApiUrl => UseProductionServer ? ProductionApiUrl : QAApiUrl;
+        public static string ApiUrl => System.Environment.GetEnvironmentVariable("OBRERO_API_URL") ?? (UseProductionServer ? ProductionApiUrl : QAApiUrl);
 
         public static string Organization => UseProductionServer ? ProductionOrganization : QAOrganization;
 

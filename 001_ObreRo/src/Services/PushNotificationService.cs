@@ -6,6 +6,8 @@ using RalviRix.Interfaces;
 using RalviRix.Mobile.Models.Account;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ObreRo.Services.PushNotificationService))]
+
 namespace ObreRo.Services
 {
     /// <summary>

@@ -30,7 +30,7 @@ namespace ObreRo.Systems
 		}
 
 
-		public async Task<(double latitude, double longitude)?> GetLocationAsync()
+		public async Task<(double Latitude, double Longitude)?> GetLocationAsync()
 		{
 			try
 			{
@@ -71,7 +71,7 @@ namespace ObreRo.Systems
 			return null;
 		}
 
-		public async Task<(double latitude, double longitude)?> GetLocationForZipCodeAsync(string zip)
+		public async Task<(double Latitude, double Longitude)?> GetLocationForZipCodeAsync(string zip)
 		{
 			try
 			{

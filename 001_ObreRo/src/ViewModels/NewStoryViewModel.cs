@@ -9,10 +9,11 @@ using RedCorners.Forms;
 using Xamarin.Forms;
 using ObreRo.Systems;
 using ObreRo.Interfaces;
-using ObreRo.Common.BackgroundTasks;
+using OneAtATime.Common.BackgroundTasks;
 using ObreRo.DataSources;
 using ObreRo.Services;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using RalviRix.Mobile.Models.Account;
 using ObreRo.Models;
 

@@ -111,6 +111,20 @@ namespace ObreRo.ViewModels
         readonly string selectedZipCode;
         readonly OpportunityMeetingType? selectedMeetingType;
 
+        public OpportunityFilterViewModel() { }
+
+        public OpportunityFilterViewModel(OpportunitiesSearchFilters initialFilters, Action<OpportunitiesSearchFilters> changeAction, int? categoryId, int? tagId, int? organizationId, double? distance, string zipCode, OpportunityMeetingType? meetingType)
+        {
+            this.initialFilters = initialFilters;
+            ChangeAction = changeAction;
+            selectedCategoryId = categoryId;
+            selectedTagId = tagId;
+            selectedOrganizationId = organizationId;
+            selectedDistance = distance;
+            selectedZipCode = zipCode;
+            selectedMeetingType = meetingType;
+        }
+
         double? latitude;
         double? longitude;
 
@@ -388,7 +402,7 @@ namespace ObreRo.ViewModels
                     App.Instance.ViewModel?.BackButtonListeners?.Add(BackButtonListener);
                 }
 
-                Status = Models.TaskStatuses.Busy;
+                Status = RedCorners.Models.TaskStatuses.Busy;
 
                 await Task.WhenAll(FetchOrganizationsAsync(), FetchCategoriesAsync());
 
@@ -404,7 +418,7 @@ namespace ObreRo.ViewModels
                 // Runs even after a failed fetch, so the screen shows the initial filters over
                 // whatever lists did load.
                 App.Instance.RunOnUI(() => Load(initialFilters));
-                Status = Models.TaskStatuses.Done;
+                Status = RedCorners.Models.TaskStatuses.Done;
                 UpdateProperties();
             }
         }

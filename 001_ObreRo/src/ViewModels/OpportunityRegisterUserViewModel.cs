@@ -67,7 +67,7 @@ namespace ObreRo.ViewModels
             EditSlotsAction?.Invoke(this);
         });
 
-        public OpportunityRegisterUserViewModel(int userId, string firstName, string lastName, QuestionnaireDTO masterQuestionnaireDTO, QuestionnaireDTO opportunityQuestionnaireDTO, IEnumerable<OpportunityTimeSlotDTO> slots, bool? registeredForAllTimeSlots = null, IEnumerable<OpportunityRegistrationScheduleDTO> preselectedSlots = null)
+        public OpportunityRegisterUserViewModel(int userId, string firstName, string lastName, QuestionnaireDTO masterQuestionnaire, QuestionnaireDTO oppQuestionnaire, IEnumerable<OpportunityTimeSlotDTO> timeSlots, bool? allSlots = null, IEnumerable<OpportunityRegistrationScheduleDTO> selectedSlots = null)
         {
             UserId = userId;
             FirstName = firstName;
@@ -81,14 +81,14 @@ namespace ObreRo.ViewModels
 
             // Questionnaires with no questions are left out. The master is added first, so it
             // becomes entry 0 when present.
-            if (masterQuestionnaireDTO?.Questions?.Count > 0)
+            if (masterQuestionnaire?.Questions?.Count > 0)
             {
-                questionnaires.Add(masterQuestionnaireDTO);
+                questionnaires.Add(masterQuestionnaire);
             }
 
-            if (opportunityQuestionnaireDTO?.Questions?.Count > 0)
+            if (oppQuestionnaire?.Questions?.Count > 0)
             {
-                questionnaires.Add(opportunityQuestionnaireDTO);
+                questionnaires.Add(oppQuestionnaire);
             }
             
             for (var i = 0; i < questionnaires.Count; i++)
@@ -98,7 +98,7 @@ namespace ObreRo.ViewModels
                 
                 // This is a reference comparison against the master DTO, so anything else is
                 // treated as the opportunity questionnaire.
-                if ((object)vm.Model == masterQuestionnaireDTO)
+                if ((object)vm.Model == masterQuestionnaire)
                 {
                     MasterQuestionnaire = vm;
                 }
@@ -119,8 +119,8 @@ namespace ObreRo.ViewModels
                 }
             }
 
-            Slots = new OpportunityRegisterSlotsViewModel(slots);
-            Slots.PreSelect(registeredForAllTimeSlots, preselectedSlots);
+            Slots = new OpportunityRegisterSlotsViewModel(timeSlots);
+            Slots.PreSelect(allSlots, selectedSlots);
             Status = RedCorners.Models.TaskStatuses.Complete;
         }
 

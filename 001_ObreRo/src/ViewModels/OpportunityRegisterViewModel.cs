@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using RedCorners.Forms;
 using ObreRo.DataSources;
 using RalviRix.Mobile.Models.Opportunities;
+using RalviRix.Mobile.Models.Account;
 using RalviRix.Interfaces.Enums;
 
 namespace ObreRo.ViewModels

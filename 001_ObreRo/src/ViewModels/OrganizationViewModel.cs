@@ -1,7 +1,6 @@
 using System;
 using RedCorners;
 using RedCorners.Models;
-using ObreRo.Services.HTTP;
 using ObreRo.Services;
 using ObreRo.Views;
 using RestSharp;

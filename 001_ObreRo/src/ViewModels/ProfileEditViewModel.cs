@@ -1,8 +1,8 @@
 using System;
 using System.Threading.Tasks;
 using System.Linq;
-using ObreRo.Common;
-using ObreRo.Common.Enums;
+using OneAtATime.Common;
+using OneAtATime.Common.Enums;
 using ObreRo.DataSources;
 using ObreRo.Enums;
 using ObreRo.Models;

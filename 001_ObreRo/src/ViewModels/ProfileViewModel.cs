@@ -1,6 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using ObreRo.Common;
+using OneAtATime.Common;
 using ObreRo.DataSources;
 using RedCorners.Forms;
 using RedCorners.Models;

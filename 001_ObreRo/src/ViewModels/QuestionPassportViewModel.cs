@@ -13,6 +13,10 @@ namespace ObreRo.ViewModels
     {
         QuestionResponseDTO snapshot;
 
+        public QuestionPassportViewModel(QuestionDTO model, int userId) : base(model, userId)
+        {
+        }
+
         public UserPassportStatus UserPassportStatus { get { return _userPassportStatus; } set { SetProperty(ref _userPassportStatus, value); } }
         UserPassportStatus _userPassportStatus;
         public UserPassportStatus[] UserPassportStatusOptions { get; } = new UserPassportStatus[] { UserPassportStatus.Active, UserPassportStatus.Expired };

@@ -1,5 +1,4 @@
 using System;
-using ObreRo.Resources;
 using RedCorners.Forms;
 using RalviRix.Mobile.Models.Opportunities;
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Collections.ObjectModel;
 using ObreRo.DataSources;
 using ObreRo.Enums;
 using ObreRo.Interfaces;

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using AiForms.Layouts;
 using Xamarin.Forms;
 using ObreRo.Models;
-using ObreRo.Shared;
 using ObreRo.Services;
 using RedCorners.Forms;
 using ObreRo.DataSources;

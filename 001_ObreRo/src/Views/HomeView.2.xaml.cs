@@ -13,9 +13,17 @@ namespace ObreRo.Views
 {
     // Learn more about making custom code visible in the Xamarin.Forms previewer
     // by visiting https://aka.ms/xamarinforms-previewer
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HomeView : TabContentView
     {
+        HomeView @this;
+
+        // The template loaders of HomeView.cs hand each item to the factories below.
+        class TemplateLoader { internal object[] parentValues; internal HomeView root; }
+        class UpcomingOpportunityTemplateLoader : TemplateLoader { internal object LoadDataTemplate() => root.CreateOpportunityCardTemplate().CreateContent(); }
+        class RecommendationTemplateLoader : TemplateLoader { internal object LoadDataTemplate() => root.CreateOpportunityLargeCardTemplate().CreateContent(); }
+        class RecentStoryTemplateLoader : TemplateLoader { internal object LoadDataTemplate() => root.CreateStoryCardTemplate().CreateContent(); }
+        class FamilyOpportunityTemplateLoader : TemplateLoader { internal object LoadDataTemplate() => root.CreateGroupTemplate().CreateContent(); }
+
         /// <summary>
         /// Plain grid template with no cell wrapper, so it suits views that take views rather than
         /// cells as their items.

@@ -5,6 +5,20 @@ namespace ObreRo.Views
 {
     public partial class MyRegistrationsForOpportunityView : ContentView2
     {
+        private sealed partial class au
+        {
+            internal MyRegistrationsForOpportunityView root;
+            internal object[] parentValues;
+        }
+
+        // The schedule rows of the card (av in MyRegistrationsForOpportunityView.cs) are RegistrationTemplate rows.
+        private sealed class av
+        {
+            internal MyRegistrationsForOpportunityView root;
+            internal object[] parentValues;
+            internal object LoadDataTemplate() => new RegistrationTemplate().CreateContent();
+        }
+
         class RegistrationTemplate : DataTemplate
         {
             /// <summary>

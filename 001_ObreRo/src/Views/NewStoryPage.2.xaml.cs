@@ -19,11 +19,6 @@ namespace ObreRo.Views
 {
     public partial class NewStoryPage : ContentPage2
     {
-	    public NewStoryPage()
-        {
-	        InitializeComponent();
-        }
-
         /// <summary>
         /// Throws if the key is missing or holds a different type.
         /// </summary>

@@ -6,8 +6,12 @@ namespace ObreRo.Views
 {
     public partial class NewStoryPage : RedCorners.Forms.ContentPage2
     {
+        object LoadImageItemTemplate() => new aw { root = this }.LoadDataTemplate();
+
         private sealed partial class aw
         {
+            internal NewStoryPage root;
+
             /// <summary>
             /// Builds one thumbnail cell in code; each call returns a new Grid, so no view is
             /// shared between items. Relative bindings read the cell's data item, while bindings

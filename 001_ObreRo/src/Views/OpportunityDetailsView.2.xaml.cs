@@ -8,7 +8,6 @@ using FFImageLoading.Forms;
 
 namespace ObreRo.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OpportunityDetailsView : ContentView2
     {
         private void __InitComponentRuntime()

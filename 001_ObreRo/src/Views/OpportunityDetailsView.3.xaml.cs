@@ -6,10 +6,12 @@ namespace ObreRo.Views {
     public partial class OpportunityDetailsView : global::RedCorners.Forms.ContentView2 {
         private sealed partial class be
             {
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
               var frame2 = new global::RedCorners.Forms.Frame2();
-              frame2.SetValue(Layout.PaddingProperty, new Thickness(10.0));
+              frame2.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(10.0));
               ((Frame) frame2).BorderColor = (Color) FindResource("Accent6");
 
               var grid = new Grid();

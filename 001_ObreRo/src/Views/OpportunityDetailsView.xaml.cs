@@ -1,4 +1,5 @@
 using RedCorners.Forms;
+using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace ObreRo.Views
@@ -13,6 +14,11 @@ namespace ObreRo.Views
         {
             // Must run first; named elements from the markup are null until it returns.
             InitializeComponent();
+            photos.ItemTemplate = CreateFileImageTemplate();
+            var meetingLoader = new be();
+            var meetingTemplate = new DataTemplate(meetingLoader.LoadDataTemplate);
+            meetingLoader.parentValues = new object[] { meetingTemplate, meetings, this };
+            BindableLayout.SetItemTemplate(meetings, meetingTemplate);
         }
     }
 }

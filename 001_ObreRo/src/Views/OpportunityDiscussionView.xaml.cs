@@ -1,6 +1,5 @@
 using RedCorners.Forms;
 using Rg.Plugins.Popup.Extensions;
-using ObreRo.Constants;
 using ObreRo.Models;
 using ObreRo.ViewModels;
 using System;

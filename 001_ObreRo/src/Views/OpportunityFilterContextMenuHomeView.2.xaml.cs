@@ -4,26 +4,10 @@ using Xamarin.Forms.Xaml;
 
 namespace ObreRo.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OpportunityFilterContextMenuHomeView : ContentView2
     {
 
-        /// <summary>
-        /// Resolves each named element after the XAML loads, so the fields stay null until this
-        /// method runs; a name missing from the XAML leaves its field null.
-        /// </summary>
-        private void __InitComponentRuntime()
-        {
-            LoadFromXaml(this, typeof(OpportunityFilterContextMenuHomeView));
-            tapStartDate = this.FindByName<TapGestureRecognizer>("tapStartDate");
-            tapEndDate = this.FindByName<TapGestureRecognizer>("tapEndDate");
-            pckStartDate = this.FindByName<DatePicker>("pckStartDate");
-            pckEndDate = this.FindByName<DatePicker>("pckEndDate");
-            pckLocationType = this.FindByName<Picker>("pckLocationType");
-            tapLocationTypePicker = this.FindByName<TapGestureRecognizer>("tapLocationTypePicker");
-            pckDistance = this.FindByName<Picker>("pckDistance");
-            tapDistancePicker = this.FindByName<TapGestureRecognizer>("tapDistancePicker");
-        }
+        object CreateCategoryTemplate() => CreateFilterCategoryItem();
 
         /// <summary>
         /// Builds one filter row. All bindings are relative, so the row only shows data once its

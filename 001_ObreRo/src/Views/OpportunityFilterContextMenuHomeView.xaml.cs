@@ -9,6 +9,20 @@ namespace ObreRo.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OpportunityFilterContextMenuHomeView : RedCorners.Forms.ContentView2
     {
+        TapGestureRecognizer tapStartDate, tapEndDate, tapLocationTypePicker, tapDistancePicker;
+        DatePicker pckStartDate, pckEndDate;
+        Picker pckLocationType, pckDistance;
+
+        public OpportunityFilterContextMenuHomeView()
+        {
+            InitializeComponent();
+            // A tap on a field opens its hidden picker.
+            tapStartDate.Tapped += (s, e) => pckStartDate.Focus();
+            tapEndDate.Tapped += (s, e) => pckEndDate.Focus();
+            tapLocationTypePicker.Tapped += (s, e) => pckLocationType.Focus();
+            tapDistancePicker.Tapped += (s, e) => pckDistance.Focus();
+        }
+
         /// <summary>
         /// Throws InvalidCastException if the resource is missing (null for value types) or of
         /// another type.

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using OneAtATime.Common.Models;
 
 namespace ObreRo.Views {
 	[XamlCompilation(XamlCompilationOptions.Compile)]

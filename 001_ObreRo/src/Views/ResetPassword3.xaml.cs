@@ -1,5 +1,4 @@
 using FFImageLoading.Forms;
-using OneAtATime.Shared.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,4 +1,3 @@
-using OneAtATime.Shared;
 using System;
 using System.Net.Http;
 using Xamarin.Forms;

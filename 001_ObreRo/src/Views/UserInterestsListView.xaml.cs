@@ -1,6 +1,4 @@
 using Humanizer;
-using OneAtATime.Helpers;
-using OneAtATime.Utilities;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using RedCorners.Forms;

@@ -7,6 +7,8 @@ using Xamarin.Forms.Platform.Android;
 using AndroidColor = Android.Graphics.Color;
 using ResourceManager = Xamarin.Forms.Platform.Android.ResourceManager;
 
+[assembly: ExportRenderer(typeof(ObreRo.Views.IconView), typeof(ObreRo.Android.Renderers.IconViewRenderer))]
+
 namespace ObreRo.Android.Renderers
 {
     /// <summary>

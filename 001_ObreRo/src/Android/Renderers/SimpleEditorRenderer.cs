@@ -3,10 +3,11 @@ using Android.Content;
 using Android.Graphics;
 using Android.Views;
 using Android.Widget;
-using OneAtATime.Controls.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using AView = Android.Views.View;
+
+[assembly: ExportRenderer(typeof(ObreRo.Views.SimpleEditor), typeof(ObreRo.Android.Renderers.SimpleEditorRenderer))]
 
 namespace ObreRo.Android.Renderers
 {

@@ -1,10 +1,11 @@
 using Android.Content;
 using Android.Views;
 using Android.Webkit;
-using OneAtATime.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using AView = Android.Views.View;
+
+[assembly: ExportRenderer(typeof(Xamarin.Forms.WebView), typeof(ObreRo.Android.Renderers.WebViewRenderer))]
 
 namespace ObreRo.Android.Renderers
 {

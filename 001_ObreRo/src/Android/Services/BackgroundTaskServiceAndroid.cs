@@ -13,6 +13,8 @@ using ObreRo.Services;
 using RalviRix.Mobile.Models.Stories;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ObreRo.Android.Services.BackgroundTaskServiceAndroid))]
+
 namespace ObreRo.Android.Services
 {
     /// <summary>

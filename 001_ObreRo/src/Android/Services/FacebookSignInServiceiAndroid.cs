@@ -1,6 +1,8 @@
 using OneAtATime.Common;
 using System.Threading.Tasks;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ObreRo.Android.Services.FacebookSignInServiceiAndroid))]
+
 namespace ObreRo.Android.Services
 {
     /// <summary>

@@ -3,6 +3,8 @@ using System.IO;
 using Android.App;
 using OneAtATime.Common;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ObreRo.Android.Services.ResourceChecker))]
+
 namespace ObreRo.Android.Services
 {
     /// <summary>

@@ -1,0 +1,7 @@
+namespace OneAtATime.Common
+{
+    public interface IResourceChecker
+    {
+        bool DoesResourceExist(string resourceName);
+    }
+}
