@@ -1,4 +1,3 @@
-using OneAtATime.Shared.XamarinForms;
 using RalviRix.Branding.Entities;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

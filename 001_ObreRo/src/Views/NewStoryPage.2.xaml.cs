@@ -1,13 +1,11 @@
 #nullable enable
 using RestSharp;
-using ObreRo.Api;
 using ObreRo.Models;
 using RalviRix.Mobile.Api.Client;
 using RedCorners.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using FFImageLoading.Work;
-using ObreRo.Translations;
 using Humanizer;
 using System.ComponentModel.DataAnnotations;
 using Newtonsoft.Json;

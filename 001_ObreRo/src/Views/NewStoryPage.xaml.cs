@@ -1,5 +1,4 @@
 using ObreRo.ViewModels;
-using OneAtATimeFeatures.Views;
 using RedCorners.Forms;
 using System;
 using Xamarin.Forms;

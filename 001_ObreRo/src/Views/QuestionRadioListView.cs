@@ -2,7 +2,6 @@ using System.CodeDom.Compiler;
 using System.Runtime.CompilerServices;
 using ObreRo.Interfaces;
 using ObreRo.Models;
-using ObreRo.Models.Questions;
 using ObreRo.Services;
 using RedCorners.Forms;
 using RalviRix.Models.Api;
