@@ -95,6 +95,9 @@ namespace ObreRo
         protected override void CleanUp()
         {
             EventAggregatorService.Instance.UnregisterHandler<ToastEventModel>(ShowToast);
+            var pushService = DependencyService.Get<IPushNotificationService>();
+            if (pushService != null)
+                pushService.NotificationReceived -= NotificationReceived;
             base.CleanUp();
         }
 
@@ -236,7 +239,7 @@ namespace ObreRo
                     if (unauthorized)
                         return;
                     unauthorized = true;
-                    Settings.Instance.Authorization = null;
+                    Settings.Instance.Authorization = Client.Authorization = null;
                     Settings.Instance.AllowedContentPosting = null;
                     // Authorization is cleared and saved before the alert, so the user is already
                     // signed out while the message is shown.
@@ -331,9 +334,10 @@ namespace ObreRo
 
         private void NotificationReceived(object sender, PushNotificationModel parameters)
         {
-            // A notification that arrives while signed in, before the main view model exists, is
-            // held until HandlePendingNotification. Otherwise it is handled at once.
-            if (ViewModel == null && IsLoggedIn)
+            // A notification that arrives before the main view model exists, while signed in or
+            // before the settings have loaded (the launch intent), is held until
+            // HandlePendingNotification. Otherwise it is handled at once.
+            if (ViewModel == null && (Settings.Instance == null || IsLoggedIn))
             {
                 _pendingNotificationParameters = parameters;
             }

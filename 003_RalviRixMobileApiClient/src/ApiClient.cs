@@ -145,18 +145,21 @@ namespace RalviRix.Mobile.Api.Client
             return await RequestAsync<LoginSMSResultDTO>("v1/account/belvonex/smslogin", Method.POST, model);
 		}
 
+		/// <summary>
+		/// Signs the member in as CreateAccountAsync does, when the answer carries a token.
+		/// </summary>
 		public async Task<CreateAccountResultDTO> SECCCreateAccountAsync(CreateAccountDTO model)
 		{
-            return await RequestAsync<CreateAccountResultDTO>("v1/account/belvonex/createaccount", Method.POST, model);
+            return await CreateAccountAsync(model, "v1/account/belvonex/createaccount");
 		}
 
 		/// <summary>
 		/// A successful create also signs the member in. The autologin fields are copied into a
 		/// LoginResultDTO so the rest of the client sees the same shape as after a password login.
 		/// </summary>
-		public async Task<CreateAccountAutologinResultDTO> CreateAccountAsync(CreateAccountDTO model)
+		public async Task<CreateAccountAutologinResultDTO> CreateAccountAsync(CreateAccountDTO model, string path = "v1/account/create")
         {
-            var result = await RequestAsync<CreateAccountAutologinResultDTO>("v1/account/create", Method.POST, model);
+            var result = await RequestAsync<CreateAccountAutologinResultDTO>(path, Method.POST, model);
             if (result != null && result.IsSuccess && !string.IsNullOrWhiteSpace(result.AccessToken))
             {
                 this.Authorization = new LoginResultDTO

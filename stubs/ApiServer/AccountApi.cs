@@ -66,12 +66,10 @@ namespace ApiServer
                 c.S.Send("sms", found[0].PhoneNumber, $"Your ObreRo sign-in code is {code}");
                 return new LoginSMSResultDTO { Result = LoginSMSResult.Success, Message = "We texted you a sign-in code.", UserName = found[0].UserName };
             });
-            On(app, s, "POST", "v1/account/belvonex/createaccount", Access.Login, c =>
-            {
-                var error = Create(c, out _);
-                return new CreateAccountResultDTO { IsSuccess = error == null, ErrorMessage = error };
-            });
-            On(app, s, "POST", "v1/account/create", Access.Login, c =>
+            // The app saves interests and member info right after creating an account, so both
+            // create calls sign the new member in.
+            foreach (var path in new[] { "v1/account/belvonex/createaccount", "v1/account/create" })
+            On(app, s, "POST", path, Access.Login, c =>
             {
                 var error = Create(c, out var m);
                 if (error != null)

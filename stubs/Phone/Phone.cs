@@ -122,6 +122,7 @@ namespace StandIn
             {
                 case "screen": case "": break;
                 case "tap": Tap(rest); break;
+                case "pull": Pull(); break;
                 case "type":
                     var t = Regex.Match(rest, @"^(\d+)\s+(.*)$");
                     if (t.Success) TypeIn(int.Parse(t.Groups[1].Value), Unquote(t.Groups[2].Value));
@@ -156,7 +157,7 @@ namespace StandIn
                     IsOff = true;
                     Console.WriteLine("[phone] off");
                     return;
-                default: Console.WriteLine("[phone] commands: screen | tap N | tap \"text\" | type N text[\\n] | back | wait MS | quit | intent k=v ... | push k=v ... | token T | pick PATH"); break;
+                default: Console.WriteLine("[phone] commands: screen | tap N | tap \"text\" | type N text[\\n] | pull | back | wait MS | quit | intent k=v ... | push k=v ... | token T | pick PATH"); break;
             }
         }
 

@@ -29,6 +29,8 @@ namespace StandIn
         readonly ConditionalWeakTable<VisualElement, object> renderers = new ConditionalWeakTable<VisualElement, object>();
         readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> itemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
         readonly ConditionalWeakTable<Cell, object> cellsShown = new ConditionalWeakTable<Cell, object>();
+        readonly ConditionalWeakTable<VisualElement, object> focusable = new ConditionalWeakTable<VisualElement, object>();
+        DatePicker openDate;
 
         static Rectangle ScreenBounds => new Rectangle(Point.Zero, Device.Info.ScaledScreenSize);
 
@@ -121,7 +123,7 @@ namespace StandIn
 
         void Walk(Element element, int depth, StringBuilder screen)
         {
-            if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0)) return;
+            if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0) && element != openDate) return;
             var line = Describe(element);
             if (line != null) Add(screen, element, line, depth++);
             if (IsLeaf(element)) return;
@@ -134,6 +136,12 @@ namespace StandIn
         {
             if (element is VisualElement visual)
             {
+                // A picker's renderer opens its dialog when the app focuses it (also a hidden one).
+                if ((visual is Picker || visual is DatePicker) && !focusable.TryGetValue(visual, out _))
+                {
+                    focusable.Add(visual, NoRenderer);
+                    visual.FocusChangeRequested += OpenPicker;
+                }
                 if (!visual.IsVisible) return;
                 visual.IsPlatformEnabled = true;
                 if (!renderers.TryGetValue(visual, out _))
@@ -150,6 +158,15 @@ namespace StandIn
             }
             if (IsLeaf(element)) return;
             foreach (var child in Children(element).ToList()) Attach(child);
+        }
+
+        /// <summary>A picker's list shows as a dialog; a date picker comes on the screen (even a hidden one) to type the date in.</summary>
+        void OpenPicker(object sender, VisualElement.FocusRequestArgs args)
+        {
+            args.Result = true;
+            if (!args.Focus) return;
+            if (sender is Picker picker) Show(new Dialog(picker));
+            else openDate = (DatePicker)sender;
         }
 
         IEnumerable<Element> Children(Element element)
@@ -362,6 +379,15 @@ namespace StandIn
             catch (TargetInvocationException e) { ExceptionDispatchInfo.Throw(e.InnerException); }
         }
 
+        /// <summary>The user pulls down the list on the screen: its pull-to-refresh runs (RefreshCommand).</summary>
+        void Pull()
+        {
+            var list = shown.Select(e => { while (e != null && !(e is ListView)) e = e.Parent; return e as ListView; })
+                .FirstOrDefault(l => l != null && l.IsPullToRefreshEnabled);
+            if (list == null) Console.WriteLine("[phone] there is no list to pull down here");
+            else ((IListViewController)list).SendRefreshing();
+        }
+
         /// <summary>Writes text in field n; a closing \n presses the keyboard's enter key.</summary>
         void TypeIn(int n, string text)
         {
@@ -380,7 +406,10 @@ namespace StandIn
                 case Editor editor: editor.Text = text; break;
                 case SearchBar search: search.Text = text; break;
                 case Picker picker when picker.Items.IndexOf(text) is var i && i >= 0: picker.SelectedIndex = i; break;
-                case DatePicker date: date.Date = DateTime.Parse(text, CultureInfo.InvariantCulture); break;
+                case DatePicker date:
+                    date.Date = DateTime.Parse(text, CultureInfo.InvariantCulture);
+                    if (date == openDate) openDate = null;
+                    break;
                 case TimePicker time: time.Time = TimeSpan.Parse(text, CultureInfo.InvariantCulture); break;
                 default: Console.WriteLine($"[phone] {n} takes no text"); break;
             }

@@ -64,10 +64,15 @@ namespace RedCorners.Forms
             set => SetProperty(ref errorText, value);
         }
 
+        /// <summary>Opening the side bar refreshes the model's bindings (callers set what it shows just before).</summary>
         public bool IsSideBarOpen
         {
             get => isSideBarOpen;
-            set => SetProperty(ref isSideBarOpen, value);
+            set
+            {
+                if (SetProperty(ref isSideBarOpen, value) && value)
+                    UpdateProperties();
+            }
         }
 
         [ManualUpdate]

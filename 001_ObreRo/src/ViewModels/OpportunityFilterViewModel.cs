@@ -14,6 +14,7 @@ using ObreRo.DataSources;
 using ObreRo.Systems;
 using RalviRix.Interfaces.Enums;
 using RalviRix.Interfaces.Models;
+using RalviRix.Mobile.Models.Questionnaires;
 
 namespace ObreRo.ViewModels
 {
@@ -317,8 +318,8 @@ namespace ObreRo.ViewModels
 
         public int? SelectedDistanceFilter
         {
-            // Looking up a null title throws, so this assumes a title was set first.
-            get => DistanceFilters.TryGetValue(SelectedDistanceFilterTitle, out var result) ? result : null;
+            // No title chosen yet gives no distance.
+            get => DistanceFilters.TryGetValue(SelectedDistanceFilterTitle ?? "", out var result) ? result : null;
             set
             {
                 // Distances with no matching entry are ignored. Null maps to "Any", so Load with
@@ -348,11 +349,12 @@ namespace ObreRo.ViewModels
             UpdateProperties();
         }
 
-        public QuestionSelectiveViewModel PartnerOrganization { get; private set; }
+        public QuestionSelectiveViewModel PartnerOrganization { get; private set; } = new QuestionSelectiveViewModel(new QuestionDTO { Name = "Partner Organization", QuestionType = QuestionType.MultiSelect }, -1);
 
-        public QuestionSelectiveViewModel Duration { get; private set; }
+        public QuestionSelectiveViewModel Duration { get; private set; } = new QuestionSelectiveViewModel(new QuestionDTO { Name = "Opportunity Type", QuestionType = QuestionType.MultipleChoice, Value = "All",
+            Options = new List<string> { "All", "One-Time Opportunity", "Ongoing Opportunity", "Long-Term Position" } }, -1);
 
-        public ObservableCollection<FilterCategoryViewModel> Categories { get; private set; }
+        public ObservableCollection<FilterCategoryViewModel> Categories { get; private set; } = new ObservableCollection<FilterCategoryViewModel>();
 
         QuestionSelectiveViewModel _selectedQuestion;
 
@@ -644,7 +646,6 @@ namespace ObreRo.ViewModels
 
             if (filters?.OpportunityType != null && filters.OpportunityType != OpportunitySearchType.All)
             {
-                filters.OpportunityType = ConvertDurationToOpportunityType(Duration.SelectedItem);
                 Duration.Items.ForEach(x => x.IsChecked = ConvertDurationToOpportunityType(x) == filters.OpportunityType);
             }
 

@@ -190,7 +190,8 @@ namespace ObreRo.ViewModels
                     Filters.sort = GetSortString(SortByWithDefault);
                 else
                     Filters.sort = null;
-                var results = await App.Instance.Client.SearchOpportunitiesAsync(Filters, null, opportunitiesPage);
+                var page = opportunitiesPage;
+                var results = await App.Instance.Client.SearchOpportunitiesAsync(Filters, null, page);
                 // A missing response or result list marks the status as Error but leaves
                 // IsEverythingLoaded unset, so a later load can try the same page again.
                 if (results is null || results.Results is null)
@@ -212,7 +213,9 @@ namespace ObreRo.ViewModels
                 App.Instance.RunOnUI(() =>
                 {
                     UpdateCanClearSearchResults();
-                    Items.Clear();
+                    // The first page replaces the list; later pages are added below it.
+                    if (page == 1)
+                        Items.Clear();
                     // Read once per page so that every item built from this page gets the same
                     // custom category ids.
                     var categoryIds = Filters?.CustomCategoryIds?.ToArray();
@@ -230,8 +233,9 @@ namespace ObreRo.ViewModels
                         });
                     }
                     // The page number moves on only after a page has been added on the UI thread,
-                    // so the next load asks for the following page.
-                    opportunitiesPage++;
+                    // so the next load asks for the following page; two loads of one page (two
+                    // refreshes at once) move it on once.
+                    opportunitiesPage = page + 1;
                 });
             }
             catch { /* Do nothing */ }
@@ -287,6 +291,8 @@ namespace ObreRo.ViewModels
             // Each call replaces the filter model on the app, seeding it with the current Filters
             // and the values given to the factory methods.
             App.Instance.ViewModel.Filter = FilterViewModel = new OpportunityFilterViewModel(Filters, OnFilterUpdate, selectedCategoryId, selectedTagId, selectedOrganizationId, selectedDistance, selectedZipCode, selectedMeetingType);
+            // Fetches the organizations and categories it offers, then shows the current Filters.
+            FilterViewModel.Refresh();
             RaisePropertyChanged(nameof(FilterViewModel));
         }
 

@@ -39,8 +39,7 @@ namespace ObreRo.ViewModels
             }
 
             /// <summary>
-            /// Nothing here clears the other items, so more than one can end up selected; SortedBy
-            /// then picks the first in list order.
+            /// The sort model clears the other items when one is selected.
             /// </summary>
             [ManualUpdate]
             public Command SelectedCommand => new Command(() =>
@@ -86,6 +85,9 @@ namespace ObreRo.ViewModels
             _item.Add(new SortItem(SortOpportunitiesBy.Popular, "Popular"));
             _item.Add(new SortItem(SortOpportunitiesBy.Upcoming, "Upcoming"));
             _item.Add(new SortItem(SortOpportunitiesBy.Random, "Random"));
+            // One sort at a time: selecting an item clears the others.
+            foreach (var item in _item)
+                item.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(SortItem.IsSelected) && item.IsSelected) foreach (var other in _item.Where(x => x != item)) other.IsSelected = false; };
 
             Load();
         }

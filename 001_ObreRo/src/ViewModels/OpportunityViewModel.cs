@@ -644,7 +644,7 @@ namespace ObreRo.ViewModels
         [ManualUpdate]
         public Command CopyAddressCommand => new Command(async () =>
         {
-            await Clipboard.SetTextAsync(Address);
+            await Clipboard.SetTextAsync(Place);
             App.Instance.DisplayAlert("Copy Address", "The Address has been copied into the memory.", "OK");
         });
 

@@ -44,10 +44,14 @@ namespace ObreRo.ViewModels
             });
         }
 
+        /// <summary>
+        /// Replaces the items, so a model loaded again (a refetch) does not repeat them.
+        /// </summary>
         public void AddRange(IEnumerable<string> texts)
         {
             App.Instance.RunOnUI(() =>
             {
+                Clear();
                 foreach (var text in texts)
                 {
                     var item = new OrderedTextViewModel

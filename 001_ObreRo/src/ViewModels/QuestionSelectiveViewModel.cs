@@ -28,6 +28,9 @@ namespace ObreRo.ViewModels
 			}
 			set
 			{
+				// The drop-down's picker sends null when it is bound; the loaded answer stays.
+				if (value == null && Model.QuestionType == RalviRix.Interfaces.Enums.QuestionType.SingleSelect)
+					return;
 				if (Model.QuestionType == RalviRix.Interfaces.Enums.QuestionType.SingleSelect)
 				{
 					foreach (var item in Items)

@@ -45,6 +45,9 @@ namespace ObreRo.Views
             dict.Add(QuestionType.Number, () => new QuestionSummaryTextView());
             dict.Add(QuestionType.Date, () => new QuestionSummaryTextView());
             dict.Add(QuestionType.DateTime, () => new QuestionSummaryTextView());
+            dict.Add(QuestionType.Dropdown, () => new QuestionSummaryTextView());
+            dict.Add(QuestionType.RadioButtons, () => new QuestionSummaryTextView());
+            dict.Add(QuestionType.CheckBoxes, () => new QuestionSummaryTextView());
 
 
 
