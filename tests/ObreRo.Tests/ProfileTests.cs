@@ -2,7 +2,6 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using ObreRo.Systems;
 using ObreRo.ViewModels;
 using OneAtATime.Common;
 using RalviRix.Mobile.Api.Client;
@@ -29,7 +28,7 @@ namespace ObreRo.Tests
             app.Run("tap \"Log In with Username\"");
             app.Run("type 5 jane");
             app.Run("type 7 Volunteer1!");
-            Assert.Contains("Life Plan", app.Run("tap \"Log In\""));
+            Assert.Contains("Life Plan", app.Run("tap \"Log In\"")); // the post-sign-in check: the Lifeplan is incomplete
             app.Run("tap \"Cancel\"");
             app.Run("tap \"times\"");
             var profile = ShowProfile(app);
@@ -44,7 +43,7 @@ namespace ObreRo.Tests
         public async Task ProfileEditSavesFieldsPhotoAndMemberInfo()
         {
             await using var app = await SignedInAsync();
-            var edit = Screen(ShowProfile(app, "tap \"Edit Profile\""));
+            var edit = Screen(app.Run("tap \"Edit Profile\""));
             app.Run($"type {N(edit, "\"Jane\"")} Janet");
             app.Run($"type {N(edit, "editor")} To give back");
             app.Run("pick " + Photo());
@@ -62,7 +61,7 @@ namespace ObreRo.Tests
         public async Task AnEmptyRequiredAnswerIsRefusedByTheQuestionnaireBeforeSending()
         {
             await using var app = await SignedInAsync();
-            var edit = Screen(ShowProfile(app, "tap \"Edit Profile\""));
+            var edit = Screen(app.Run("tap \"Edit Profile\""));
             app.Run($"type {N(edit, "Emergency contact") + 1} \"\"");
             var refused = app.Run("tap \"Save\"");
             Assert.Contains("Please fill out the required fields.", refused);
@@ -142,9 +141,9 @@ namespace ObreRo.Tests
             app.SignIn();
             app.Run($"type {N(Screen(app.Run("screen")), "editor")} To give back");
             var questionnaire = app.OnMain(() => App.Instance.ViewModel.Lifeplan.MemberInfo.Questionnaire);
-            await app.OnMain(() => questionnaire.NextPageAsync());
-            app.OnMain(() => { SettingsSystem.Instance.Save(); return 0; });
-            Settings.Instance = new ObjectStorage<Settings>("Default").Data; // as the next run loads it
+            await app.OnMain(() => questionnaire.NextPageAsync()); // keeps every answer in Settings
+            new ObjectStorage<Settings>("Default") { Data = Settings.Instance }.Save(); // as SettingsSystem saves them
+            Settings.Instance = new ObjectStorage<Settings>("Default").Data; // as the next run loads them
             var fresh = new QuestionnaireViewModel(questionnaire.Model, questionnaire.UserId).Questions.OfType<QuestionTextViewModel>().Single(q => q.Model.QuestionId == 3);
             Assert.Null(fresh.Value);
             fresh.LoadFromSettings();

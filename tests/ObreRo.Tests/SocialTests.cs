@@ -68,7 +68,8 @@ namespace ObreRo.Tests
             Assert.Contains("1 reply", s.Run("wait 500"));
             var posted = comments.Single(c => c.Message == "Bring water bottles");
             Assert.Equal("Two each", comments.Single(c => c.ParentId == posted.CommentID).Message);
-            s.Run($"tap {At(s.Run("back"), @"(\d+) iconview dotsvertical\s+\d+ label ""Bring water bottles""")}");
+            screen = s.Run($"tap {At(screen, @"""Reply to message""\s+(\d+) imagebutton2 times")}"); // closes the replies
+            s.Run($"tap {At(screen, @"(\d+) iconview dotsvertical\s+\d+ label ""Bring water bottles""")}");
             Assert.Contains("Message pinned", s.Run("tap \"Pin message\""));
             Assert.True(posted.IsPinned);
             Assert.Contains("2 pinned messages", s.Run("wait 4200"));
@@ -133,7 +134,7 @@ namespace ObreRo.Tests
             s.Run("tap \"Set as cover photo\"");
             screen = s.Run("tap \"Save\"") + WaitFor(s, () => story.Images.Count() == 2);
             Assert.Contains("Story successfully updated", screen);
-            Assert.Matches(@"-boardwalk\.png -.*-bottle\.png$", string.Join(" ", story.Images.Select(i => i.Url))); // the cover first
+            Assert.Matches(@"-boardwalk\.png \S+-bottle\.png$", string.Join(" ", story.Images.Select(i => i.Url))); // the cover first
         }
 
         [Fact]
