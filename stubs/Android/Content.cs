@@ -16,7 +16,8 @@ namespace Android.Content
     public class Context : Java.Lang.Object
     {
         public const string NotificationService = "notification";
-        static readonly HashSet<string> granted = new HashSet<string>();
+        /// <summary>Granted permissions are the phone's: kept in its data folder across starts of the app.</summary>
+        static string GrantedFile => System.IO.Path.Combine(System.IO.Path.GetFullPath(Environment.GetEnvironmentVariable("PHONE_DATA") is { Length: > 0 } d ? d : ".phone"), "permissions");
         static Resources resources;
         internal static Assembly AppAssembly;
 
@@ -37,13 +38,14 @@ namespace Android.Content
 
         public Permission CheckSelfPermission(string permission)
         {
-            lock (granted) return granted.Contains(permission) ? Permission.Granted : Permission.Denied;
+            return System.IO.File.Exists(GrantedFile) && System.IO.File.ReadAllLines(GrantedFile).Contains(permission) ? Permission.Granted : Permission.Denied;
         }
 
         /// <summary>The phone's user grants every permission asked for.</summary>
         internal static Permission[] Grant(string[] permissions)
         {
-            lock (granted) granted.UnionWith(permissions);
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(GrantedFile));
+            System.IO.File.AppendAllLines(GrantedFile, permissions);
             return permissions.Select(p => Permission.Granted).ToArray();
         }
     }

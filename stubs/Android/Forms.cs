@@ -96,8 +96,11 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
+        /// <summary>Runs d on the main thread and waits for it. A queue left from an earlier Forms.Init in this
+        /// process (an app captured it) has no thread any more: its Send runs on the current main thread.</summary>
         public override void Send(SendOrPostCallback d, object state)
         {
+            if (Current != null && Current != this) { Current.Send(d, state); return; }
             if (Thread.CurrentThread == Thread) { d(state); return; }
             Exception error = null;
             using (var done = new ManualResetEventSlim())

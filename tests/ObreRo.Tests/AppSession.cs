@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using StandIn;
@@ -40,11 +41,30 @@ namespace ObreRo.Tests
                 session.Server = await ApiServer.Server.StartAsync(session.Url);
             }
             session.Data = data ?? Directory.CreateTempSubdirectory("obrero-phone").FullName;
+            FreshProcess();
             Environment.SetEnvironmentVariable("OBRERO_API_URL", session.Url);
             Environment.SetEnvironmentVariable("PHONE_DATA", session.Data);
             session.Phone = new Phone();
             session.Started = session.Phone.Start() + session.Phone.Run("wait 2500");
             return session;
+        }
+
+        /// <summary>
+        /// Each start is a new process on a phone: the app's own singletons (settings, data sources,
+        /// systems, services) start empty and load from the data folder again, and no popup is open.
+        /// </summary>
+        static void FreshProcess()
+        {
+            Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync();
+            foreach (var type in typeof(App).Assembly.GetTypes())
+            {
+                if (type == typeof(App) || type.Namespace?.StartsWith("ObreRo.Android") != false)
+                    continue;
+                var instance = type.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static);
+                if (instance?.PropertyType == type && instance.GetSetMethod(true) != null)
+                    instance.SetValue(null, type == typeof(Settings) ? null : Activator.CreateInstance(type, true));
+                type.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static)?.SetValue(null, null);
+            }
         }
 
         /// <summary>A fresh install, past the welcome page ("Skip for now"), on the main page.</summary>

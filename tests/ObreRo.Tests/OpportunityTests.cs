@@ -124,9 +124,7 @@ namespace ObreRo.Tests
         {
             await using var app = await AppSession.StartOnMainAsync();
             app.SignIn();
-            System.IO.File.WriteAllText("/tmp/opp-ci0.txt", app.Run("intent notificationType=Default opportunityId=4") + app.Run("wait 3000"));
-            System.IO.File.WriteAllText("/tmp/opp-ci.txt", app.OnMain(() => { var vm = (OpportunityViewModel)((Xamarin.Forms.ContentPage)App.Instance.MainPage.Navigation.ModalStack[^1]).Content.BindingContext;
-                return $"can={((RalviRix.Mobile.Models.Opportunities.OpportunityDTO)vm.Model).CanCheckIn} logged={App.Instance.IsLoggedIn} cur={vm.MyRegistrations.CurrentCheckInRegistration?.Name} regs={string.Join(",", vm.MyRegistrations.Registrations.Select(r => r.Name + r.Model.CheckInStart + "/" + r.Model.CheckInEnd))} now={System.DateTime.UtcNow} ci={vm.CheckInViewModel.CheckInIsAvailable}" + ((System.Func<bool>)(() => { vm.CheckInViewModel.Update(); return vm.CheckInViewModel.CheckInIsAvailable; }))(); }));
+            Open(app, 4, "Check In");
             var users = app.Run("tap \"Check In\"");
             Assert.Contains("== CheckInUsersPage", users);
             Assert.Contains("Leo Rivera", users);

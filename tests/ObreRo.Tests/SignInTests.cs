@@ -26,13 +26,20 @@ namespace ObreRo.Tests
         /// </summary>
         static async Task<AppSession> StartAndTap(string button)
         {
-            foreach (var type in new[] { typeof(Systems.SettingsSystem), typeof(DataSources.ProfileDataSource), typeof(DataSources.HostOrganizationDataSource) })
-                type.GetProperty("Instance").SetValue(null, Activator.CreateInstance(type, true));
-            Settings.Instance = null;
             var app = await AppSession.StartAsync();
             for (int i = 0; i < 40 && !app.Run("screen").Contains($"\"{button}\""); i++)
                 app.Run("wait 250");
             app.Run($"tap \"{button}\"");
+            return app;
+        }
+
+        static async Task<AppSession> SignedInFromWelcome()
+        {
+            var app = await StartAndTap("Log in");
+            app.Run("tap \"Log In with Username\"");
+            Type(app, "Username", "jane");
+            Type(app, "Password", "Volunteer1!");
+            app.Run("tap \"Log In\"");
             return app;
         }
 
@@ -45,18 +52,22 @@ namespace ObreRo.Tests
                 return read(state);
         }
 
-        static LoginViewModel Login(AppSession app) =>
-            app.OnMain(() => (LoginViewModel)App.Instance.MainPage.Navigation.ModalStack[^1].BindingContext);
+        static LoginViewModel Top() => (LoginViewModel)App.Instance.MainPage.Navigation.ModalStack[^1].BindingContext;
+
+        static LoginViewModel Login(AppSession app) => app.OnMain(Top);
+
+        /// <summary>Opens the login page on a tab that no screen leads to.</summary>
+        static string OpenLogin(AppSession app, LoginViewModel.Tabs tab)
+        {
+            app.OnMain(() =>
+            {
+                App.Instance.ShowLoginPage();
+                return Top().Tab = tab;
+            });
+            return app.Run("screen");
+        }
 
         static bool SignedIn(AppSession app) => app.OnMain(() => App.Instance.IsLoggedIn && App.Instance.MainPage.Navigation.ModalStack.Count == 0);
-
-        /// <summary>Opens the login page on the tab that no screen leads to (the password tab of the token call).</summary>
-        static void OpenTokenLogin(AppSession app) => app.OnMain(() =>
-        {
-            App.Instance.ShowLoginPage();
-            ((LoginViewModel)App.Instance.MainPage.Navigation.ModalStack[^1].BindingContext).Tab = LoginViewModel.Tabs.UserPass2;
-            return 0;
-        });
 
         [Fact]
         public async Task TextedCodeSignsInAndTheProfileTabShowsTheMember()
@@ -102,7 +113,7 @@ namespace ObreRo.Tests
         public async Task TokenCallShowsAccountNotFoundWhenWrongAndSignsInWhenRight()
         {
             await using var app = await StartAndTap("Skip for now");
-            OpenTokenLogin(app);
+            OpenLogin(app, LoginViewModel.Tabs.UserPass2); // the password tab of the token call
             Type(app, "Username", "sam");
             Type(app, "Password", "wrong-one");
             Assert.Contains("didn't find an account with that username", app.Run("tap \"Log In\""));
@@ -134,7 +145,7 @@ namespace ObreRo.Tests
             Assert.Contains(OnServer(app, s => s.Account("ana").Answers.Values.ToList()), a => a.Value == "Luis Lopez, 917-555-0101");
 
             // The e-mailed code, on the step a login answered with ResetPassword opens.
-            app.OnMain(() => { App.Instance.ShowLoginPage(); Login(app).Tab = LoginViewModel.Tabs.RegisterSuccessful; return 0; });
+            OpenLogin(app, LoginViewModel.Tabs.RegisterSuccessful);
             Type(app, "", Code(app, "ana@example.org"));
             Assert.Contains("Email Confirmed Successfully", app.Run("tap \"Continue\""));
             Assert.Equal(LoginViewModel.Tabs.UserPass, Login(app).Tab);
@@ -145,7 +156,7 @@ namespace ObreRo.Tests
         public async Task ResetPasswordRefusesAWrongCodeThenTheNewPasswordSignsIn()
         {
             await using var app = await StartAndTap("Skip for now");
-            OpenTokenLogin(app);
+            OpenLogin(app, LoginViewModel.Tabs.UserPass2); // the password tab of the token call
             app.Run("tap \"Forgot Your Password?\"");
             Type(app, "", "priya.shah@example.org");
             app.Run("tap \"Send Confirmation Code\"");
@@ -166,9 +177,7 @@ namespace ObreRo.Tests
         [Fact]
         public async Task LogOutClearsTheTokenUnregistersTheDeviceAndRebuildsHome()
         {
-            await using var app = await StartAndTap("Skip for now");
-            app.SignIn();
-            app.Run("back"); // from the life plan the sign-in opens
+            await using var app = await SignedInFromWelcome();
             Assert.Single(OnServer(app, s => s.Account("jane").Devices.ToList()));
             app.Run("tap \"More\"");
             app.Run("tap \"Profile\"");
@@ -182,16 +191,13 @@ namespace ObreRo.Tests
         [Fact]
         public async Task A401SignsOutWithTheAppsAlert()
         {
-            await using var app = await StartAndTap("Skip for now");
-            app.SignIn();
-            app.Run("back"); // from the life plan the sign-in opens
+            await using var app = await SignedInFromWelcome();
             OnServer(app, s => { s.Tokens.Clear(); return 0; }); // the sign-in expired on the server
             app.Run("tap \"More\"");
             app.Run("tap \"Profile\"");
             Assert.Contains("You have been signed out, please sign in again.", app.Run("wait 500"));
-            var home = app.Run("tap \"OK\"");
-            Assert.False(app.OnMain(() => App.Instance.IsLoggedIn));
-            Assert.Contains("Two tons of food sorted", home); // anonymous calls work again
+            Assert.Contains("Log In or Create Account", app.Run("tap \"OK\""));
+            Assert.True(app.OnMain(() => !App.Instance.IsLoggedIn && App.Instance.Client.Authorization == null));
         }
 
         [Fact]

@@ -97,7 +97,8 @@ namespace ObreRo.Tests
             s.Run($"type {At(screen, "editor \"Type your comment...\"")} Lovely sunrise");
             s.Run($"tap {At(screen, "editor \"Type your comment...\"") + 1}");
             Assert.Contains("3 comments", s.Run("wait 1000"));
-            Assert.Equal((1, 1), State(s).Comments.Single(c => c.Message == "Lovely sunrise") is var c ? (c.StoryID, c.UserID) : default);
+            var comment = State(s).Comments.Single(c => c.Message == "Lovely sunrise");
+            Assert.Equal((1, 1), (comment.StoryID, comment.UserID));
         }
 
         [Fact]
@@ -135,6 +136,7 @@ namespace ObreRo.Tests
             screen = s.Run("tap \"Save\"") + WaitFor(s, () => story.Images.Count() == 2);
             Assert.Contains("Story successfully updated", screen);
             Assert.Matches(@"-boardwalk\.png \S+-bottle\.png$", string.Join(" ", story.Images.Select(i => i.Url))); // the cover first
+            s.Run("wait 4200"); // the toast closes (the popup stack outlives this phone)
         }
 
         [Fact]

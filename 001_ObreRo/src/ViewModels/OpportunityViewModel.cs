@@ -450,7 +450,9 @@ namespace ObreRo.ViewModels
                 .ToArray();
         }
 
-        void MyRegistrations_OnFinishedLoading(object sender, EventArgs e)
+        // Registrations load on a pool thread; this runs on the UI thread, after LoadModel has made
+        // CheckInViewModel, so the check-in card sees them.
+        void MyRegistrations_OnFinishedLoading(object sender, EventArgs e) => App.Instance.RunOnUI(() =>
         {
             UpdateCanRegister();
             // Only registrations the current user owns decide registered and approved. Family
@@ -460,7 +462,7 @@ namespace ObreRo.ViewModels
             Console.WriteLine(string.Format("Debug-- MyRegistrations_OnFinishedLoading {0} ", IsApproved));
             CheckInViewModel?.Update();
             UpdateProperties(false);
-        }
+        });
 
         public override void Refresh()
         {
