@@ -17,7 +17,7 @@ namespace Android.Content
     {
         public const string NotificationService = "notification";
         /// <summary>Granted permissions are the phone's: kept in its data folder across starts of the app.</summary>
-        static string GrantedFile => System.IO.Path.Combine(System.IO.Path.GetFullPath(Environment.GetEnvironmentVariable("PHONE_DATA") is { Length: > 0 } d ? d : ".phone"), "permissions");
+        static string GrantedFile => System.IO.Path.Combine(Xamarin.Forms.Platform.Android.PhoneStorage.Root, "permissions");
         static Resources resources;
         internal static Assembly AppAssembly;
 

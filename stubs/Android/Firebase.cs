@@ -67,7 +67,7 @@ namespace Firebase.Messaging
     {
         public static FirebaseMessaging Instance { get; } = new FirebaseMessaging();
 
-        static string TokenFile => Path.Combine(Path.GetFullPath(Environment.GetEnvironmentVariable("PHONE_DATA") is { Length: > 0 } d ? d : ".phone"), "fcm_token");
+        static string TokenFile => Path.Combine(Xamarin.Forms.Platform.Android.PhoneStorage.Root, "fcm_token");
 
         /// <summary>The device's token, as the phone knows it now; set when a new one is handed out.</summary>
         public static string Token

@@ -212,7 +212,7 @@ namespace Xamarin.Forms.Platform.Android
     /// <summary>The app's private storage: the phone's data folder (PHONE_DATA, default .phone).</summary>
     sealed class PhoneStorage : IIsolatedStorageFile
     {
-        static string Root => Path.GetFullPath(Environment.GetEnvironmentVariable("PHONE_DATA") is { Length: > 0 } d ? d : ".phone");
+        internal static string Root => Path.GetFullPath(Environment.GetEnvironmentVariable("PHONE_DATA") is { Length: > 0 } d ? d : ".phone");
         static string Full(string path) => Path.Combine(Root, "files", path);
 
         public Task CreateDirectoryAsync(string path) { Directory.CreateDirectory(Full(path)); return Task.CompletedTask; }
