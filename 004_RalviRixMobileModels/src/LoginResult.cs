@@ -9,9 +9,9 @@ namespace RalviRix.Mobile.Models
         InvalidUsernameOrPassword,
         EmailUnconfirmed,
         AccountLocked,
-        ResetPassword = 4,
         OtherError = 9,
-        InvalidCredentials = InvalidUsernameOrPassword
+        InvalidCredentials = InvalidUsernameOrPassword,
+        ResetPassword = EmailUnconfirmed
     }
 
     /// <summary>

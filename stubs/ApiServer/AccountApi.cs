@@ -31,7 +31,9 @@ namespace ApiServer
             On(app, s, "POST", "v1/account/belvonex/login", Access.Login, c =>
             {
                 var d = c.Read<LoginDTO>();
-                return c.S.SignIn(d.UserName, d.Password) is { } m ? c.S.SignedIn(m) : Invalid(WrongPassword);
+                var m = c.S.SignIn(d.UserName, d.Password);
+                return m == null ? Invalid(WrongPassword)
+                    : m.EmailConfirmed ? c.S.SignedIn(m) : new LoginResultDTO { Result = LoginResult.EmailUnconfirmed, ErrorMessage = "Please confirm your e-mail address first." };
             });
             On(app, s, "POST", "v1/account/apple/login", Access.Login, c =>
             {

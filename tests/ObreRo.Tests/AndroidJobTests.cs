@@ -67,6 +67,8 @@ namespace ObreRo.Tests
         public async Task BackClosesThePopupThenTheSideBarThenGoesHomeThenLeavesTheApp()
         {
             await using var s = await AppSession.StartOnMainAsync();
+            s.SignIn();
+            s.Run("back"); // from the life plan that sign-in opens
             s.Run("tap \"More\"");
             s.Run("back");
             Assert.Equal(0, Popups(s));
@@ -74,6 +76,13 @@ namespace ObreRo.Tests
             s.Run("tap \"Sort\"");
             s.Run("back");
             Assert.Equal((false, MainViewModel.Tabs.Serve), s.OnMain(() => (App.Instance.ViewModel.Sort.IsSideBarOpen, App.Instance.ViewModel.Tab)));
+            s.Run("back");
+            Assert.Equal(MainViewModel.Tabs.Home, s.OnMain(() => App.Instance.ViewModel.Tab));
+            s.Run("tap \"More\"");
+            s.Run("tap \"Profile\"");
+            s.Run("tap \"Delete Account\"");
+            s.Run("back");
+            Assert.Equal((false, MainViewModel.Tabs.Profile), s.OnMain(() => (App.Instance.ViewModel.ConfirmationPopupViewModel.IsSideBarOpen, App.Instance.ViewModel.Tab)));
             s.Run("back");
             Assert.Equal(MainViewModel.Tabs.Home, s.OnMain(() => App.Instance.ViewModel.Tab));
             Assert.Contains("[phone] home screen", s.Run("back"));

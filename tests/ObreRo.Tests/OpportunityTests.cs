@@ -116,6 +116,25 @@ namespace ObreRo.Tests
             Assert.Equal(RalviRix.Interfaces.Enums.RegistrationStatus.Cancelled, reg.Status);
         }
 
+        [Fact]
+        public async Task ContextMenuCancelsTheRegistrationOnlyAfterYesAndThenNoLongerOffersIt()
+        {
+            await using var app = await AppSession.StartOnMainAsync();
+            app.SignIn();
+            Open(app, 1, "My Registration");
+            var reg = State(app).Reg(1, 1);
+            app.Run("tap \"bigdots\"");
+            app.Run("tap \"Cancel Registration\"");
+            app.Run("tap \"No\"");
+            Assert.Equal(RalviRix.Interfaces.Enums.RegistrationStatus.Approved, reg.Status);
+            app.Run("tap \"bigdots\"");
+            app.Run("tap \"Cancel Registration\"");
+            app.Run("tap \"Yes\"");
+            Assert.DoesNotContain("My Registration", Until(app, s => !s.Contains("My Registration")));
+            Assert.Equal(RalviRix.Interfaces.Enums.RegistrationStatus.Cancelled, reg.Status);
+            Assert.DoesNotContain("Cancel Registration", app.Run("tap \"bigdots\""));
+        }
+
         /// <summary>The upcoming slots my registrations show (all the sorting shifts run 9 to 12).</summary>
         static int Slots(string screen) => screen.Split("9:00 AM - 12:00 PM\"").Length - 1;
 

@@ -36,11 +36,17 @@ namespace ObreRo.Tests
         static async Task<AppSession> SignedInFromWelcome()
         {
             var app = await StartAndTap("Log in");
-            app.Run("tap \"Log In with Username\"");
-            Type(app, "Username", "jane");
-            Type(app, "Password", "Volunteer1!");
-            app.Run("tap \"Log In\"");
+            LogIn(app, "jane", "Volunteer1!");
             return app;
+        }
+
+        /// <summary>From the login page: Log In with Username, then the user name and password.</summary>
+        static string LogIn(AppSession app, string user, string password)
+        {
+            app.Run("tap \"Log In with Username\"");
+            Type(app, "Username", user);
+            Type(app, "Password", password);
+            return app.Run("tap \"Log In\"");
         }
 
         static string Code(AppSession app, string to) => Regex.Match(Server.LastMessageTo(app.Server, to), @"\d{6}").Value;
@@ -144,19 +150,30 @@ namespace ObreRo.Tests
             Assert.Equal(102, OnServer(app, s => s.Account("ana").Tags.Single().TagId));
             Assert.Contains(OnServer(app, s => s.Account("ana").Answers.Values.ToList()), a => a.Value == "Luis Lopez, 917-555-0101");
 
-            // The e-mailed code, on the step a login answered with ResetPassword opens.
-            OpenLogin(app, LoginViewModel.Tabs.RegisterSuccessful);
-            Type(app, "", Code(app, "ana@example.org"));
+            // Signing in again before the address is confirmed asks for the e-mailed code.
+            app.Run("tap \"More\"");
+            app.Run("tap \"Profile\"");
+            app.Run("tap \"Log Out\"");
+            app.Run("tap \"Log In or Create Account\"");
+            Assert.Contains("Enter the confirmation code we sent to your email.", LogIn(app, "ana", "Secret12!"));
+            var code = Code(app, "ana@example.org");
+            Type(app, "", code == "000000" ? "111111" : "000000");
+            Assert.Contains("The confirmation code is not valid or has expired.", app.Run("tap \"Continue\""));
+            app.Run("tap \"OK\"");
+            Type(app, "", code);
             Assert.Contains("Email Confirmed Successfully", app.Run("tap \"Continue\""));
-            Assert.Equal(LoginViewModel.Tabs.UserPass, Login(app).Tab);
+            app.Run("tap \"OK\"");
+            Type(app, "Password", "Secret12!");
+            app.Run("tap \"Log In\"");
+            Assert.True(SignedIn(app));
             Assert.True(OnServer(app, s => s.Account("ana").EmailConfirmed));
         }
 
         [Fact]
         public async Task ResetPasswordRefusesAWrongCodeThenTheNewPasswordSignsIn()
         {
-            await using var app = await StartAndTap("Skip for now");
-            OpenLogin(app, LoginViewModel.Tabs.UserPass2); // the password tab of the token call
+            await using var app = await StartAndTap("Log in");
+            app.Run("tap \"Log In with Username\"");
             app.Run("tap \"Forgot Your Password?\"");
             Type(app, "", "priya.shah@example.org");
             app.Run("tap \"Send Confirmation Code\"");
@@ -170,7 +187,8 @@ namespace ObreRo.Tests
             Type(app, "", "Fresh12!", 1);
             app.Run("tap \"Finish and Login\"");
             Assert.True(SignedIn(app));
-            app.SignIn("priya", "Fresh12!");
+            app.Run("tap \"Log in\"");
+            LogIn(app, "priya", "Fresh12!");
             Assert.True(SignedIn(app));
         }
 

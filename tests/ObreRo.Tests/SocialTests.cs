@@ -73,6 +73,10 @@ namespace ObreRo.Tests
             Assert.Contains("Message pinned", s.Run("tap \"Pin message\""));
             Assert.True(posted.IsPinned);
             Assert.Contains("2 pinned messages", s.Run("wait 4200"));
+            s.Run($"tap {At(s.Run("screen"), @"(\d+) iconview dotsvertical\s+\d+ label ""Bring water bottles""")}");
+            s.Run("tap \"Remove message\"");
+            s.Run("tap \"Remove\"");
+            Assert.Contains("1 pinned message\"", s.Run("wait 4200")); // the removed one is no longer counted
         }
 
         [Fact]

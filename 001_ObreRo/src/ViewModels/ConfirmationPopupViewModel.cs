@@ -26,6 +26,7 @@ namespace ObreRo.ViewModels
 
         public ConfirmationPopupViewModel()
         {
+            App.Instance.ViewModel.BackButtonListeners.Add(BackButtonListener);
         }
 
         /// <summary>

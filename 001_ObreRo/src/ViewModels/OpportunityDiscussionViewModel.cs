@@ -637,6 +637,8 @@ namespace ObreRo.ViewModels
                 HideSideBarCommand.Execute(null);
                 SelectedComment = null;
             }
+
+            UpdateProperties();
         });
     }
 }

@@ -457,7 +457,7 @@ namespace ObreRo.ViewModels
             UpdateCanRegister();
             // Only registrations the current user owns decide registered and approved. Family
             // members' registrations do not.
-            IsRegistered = MyRegistrations.Registrations.Any(r => r.IsOwnerMe);
+            IsRegistered = MyRegistrations.Registrations.Any(r => r.IsOwnerMe && (r.Model.RegistrationStatus == RegistrationStatus.Approved || r.Model.RegistrationStatus == RegistrationStatus.Pending));
             IsApproved = MyRegistrations.Registrations.Any(r => r.IsOwnerMe && r.Model.RegistrationStatus == RegistrationStatus.Approved);
             Console.WriteLine(string.Format("Debug-- MyRegistrations_OnFinishedLoading {0} ", IsApproved));
             CheckInViewModel?.Update();
@@ -663,7 +663,8 @@ namespace ObreRo.ViewModels
         [ManualUpdate]
         public Command CancelRegistrationCommand => new Command(() =>
         {
-            App.Instance.DisplayAlert("CancelRegistrationCommand", "CancelRegistrationCommand", "OK");
+            HideSideBarCommand.Execute(null);
+            MyRegistrations?.Registrations?.FirstOrDefault(r => r.IsOwnerMe)?.CancelAllCommand.Execute(null);
         });
 
         void UpdateCanRegister()
