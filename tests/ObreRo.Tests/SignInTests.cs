@@ -51,6 +51,9 @@ namespace ObreRo.Tests
 
         static string Code(AppSession app, string to) => Regex.Match(Server.LastMessageTo(app.Server, to), @"\d{6}").Value;
 
+        /// <summary>A six-digit code that is not the one sent.</summary>
+        static string WrongCode(string code) => code == "000000" ? "111111" : "000000";
+
         static T OnServer<T>(AppSession app, System.Func<State, T> read)
         {
             var state = app.Server.Services.GetRequiredService<State>();
@@ -106,10 +109,7 @@ namespace ObreRo.Tests
         {
             await using var app = await StartAndTap("Skip for now");
             app.Run("tap \"Log In or Create Account\"");
-            app.Run("tap \"Log In with Username\"");
-            Type(app, "Username", "jane");
-            Type(app, "Password", "wrong-one");
-            Assert.Contains("didn't find an account with that username", app.Run("tap \"Log In\""));
+            Assert.Contains("didn't find an account with that username", LogIn(app, "jane", "wrong-one"));
             Type(app, "Password", "Volunteer1!");
             app.Run("tap \"Log In\"");
             Assert.True(SignedIn(app));
@@ -157,7 +157,7 @@ namespace ObreRo.Tests
             app.Run("tap \"Log In or Create Account\"");
             Assert.Contains("Enter the confirmation code we sent to your email.", LogIn(app, "ana", "Secret12!"));
             var code = Code(app, "ana@example.org");
-            Type(app, "", code == "000000" ? "111111" : "000000");
+            Type(app, "", WrongCode(code));
             Assert.Contains("The confirmation code is not valid or has expired.", app.Run("tap \"Continue\""));
             app.Run("tap \"OK\"");
             Type(app, "", code);
@@ -178,7 +178,7 @@ namespace ObreRo.Tests
             Type(app, "", "priya.shah@example.org");
             app.Run("tap \"Send Confirmation Code\"");
             var code = Code(app, "priya.shah@example.org");
-            Type(app, "", code == "000000" ? "111111" : "000000");
+            Type(app, "", WrongCode(code));
             Assert.Contains("The code is not valid or has expired.", app.Run("tap \"Continue\""));
             app.Run("tap \"OK\"");
             Type(app, "", code);

@@ -375,7 +375,7 @@ namespace ObreRo.ViewModels
             else if (model is OpportunitySearchResultDTO searchResult)
             {
                 // A pending registration counts as registered but not as approved.
-                IsRegistered = searchResult.RegistrationStatus == RegistrationStatus.Approved || searchResult.RegistrationStatus == RegistrationStatus.Pending;
+                IsRegistered = IsRegisteredStatus(searchResult.RegistrationStatus);
                 IsApproved = searchResult.RegistrationStatus == RegistrationStatus.Approved;
 
                 if (searchResult.PictureThumbUrl.HasValue())
@@ -411,6 +411,8 @@ namespace ObreRo.ViewModels
             RaisePropertyChanged(nameof(CheckInViewModel));
             UpdateProperties(false);
         }
+
+        static bool IsRegisteredStatus(RegistrationStatus? status) => status == RegistrationStatus.Approved || status == RegistrationStatus.Pending;
 
         static OpportunityTagViewModel[] GetOpportunityTagViewModels(OpportunityViewModel opportunity, UserProfileDTO profile, IEnumerable<OpportunityTagDTO> tags, int[] customCategoryIds, int maxTake = int.MaxValue)
         {
@@ -457,7 +459,7 @@ namespace ObreRo.ViewModels
             UpdateCanRegister();
             // Only registrations the current user owns decide registered and approved. Family
             // members' registrations do not.
-            IsRegistered = MyRegistrations.Registrations.Any(r => r.IsOwnerMe && (r.Model.RegistrationStatus == RegistrationStatus.Approved || r.Model.RegistrationStatus == RegistrationStatus.Pending));
+            IsRegistered = MyRegistrations.Registrations.Any(r => r.IsOwnerMe && IsRegisteredStatus(r.Model.RegistrationStatus));
             IsApproved = MyRegistrations.Registrations.Any(r => r.IsOwnerMe && r.Model.RegistrationStatus == RegistrationStatus.Approved);
             Console.WriteLine(string.Format("Debug-- MyRegistrations_OnFinishedLoading {0} ", IsApproved));
             CheckInViewModel?.Update();
