@@ -45,7 +45,7 @@ namespace ObreRo.Tests
             Assert.Contains("See Opportunity Details", app.Run("tap \"bigdots\"")); // the context menu
             Assert.Contains("[phone] clipboard Hudson Health, 5141 Broadway", app.Run("tap \"Copy Address\""));
             app.Run("tap \"OK\"");
-            Open(app, 8, "Join Opportunity");
+            Assert.Contains("label \"Career Paths\"", Open(app, 8, "Join Opportunity")); // a meeting's name
             Assert.Contains("[phone] open https://meet.brightminds.example.org/mentoring", app.Run("tap \"Join Opportunity\""));
             Open(app, 6, "Register");
             Assert.Contains("[phone] open https://homes-together.example.org/build-weekend", app.Run("tap \"Register\""));
@@ -67,6 +67,7 @@ namespace ObreRo.Tests
             Assert.Contains("Confirm your registration", app.Run("tap \"Next\""));
             app.Run("tap \"Submit\"");
             Shows(app, "Success! You are registered for Riverside Park Tree Planting.");
+            Assert.Contains("image " + app.Url + "media/dana.png", app.Run("screen"));
             Assert.Equal("L", State(app).Reg(1, 5).OpportunityAnswers.Answers.Single(a => a.FormQuestionId == 201).Options.Single());
         }
 

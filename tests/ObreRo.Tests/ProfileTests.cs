@@ -167,6 +167,7 @@ namespace ObreRo.Tests
             await using var app = await SignedInAsync();
             var confirm = Screen(app.Run("tap \"Delete Account\""));
             Assert.Contains("This action CANNOT BE UNDONE.", confirm);
+            Assert.DoesNotContain("bigbuttonview \"OK\"", confirm);
             var deleted = app.Run($"tap {N(confirm, "bigbuttonview \"Delete Account\"")}");
             Assert.Contains("[dialog] Delete profile", deleted);
             Assert.Contains("Log in to see upcoming opportunities", deleted);

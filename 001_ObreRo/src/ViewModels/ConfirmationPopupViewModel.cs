@@ -24,6 +24,9 @@ namespace ObreRo.ViewModels
             set { _text = value; UpdateProperties(); }
         }
 
+        public bool IsConfirmPopup { get; set; }
+        public bool ShowHeader { get; set; }
+
         public ConfirmationPopupViewModel()
         {
             App.Instance.ViewModel.BackButtonListeners.Add(BackButtonListener);

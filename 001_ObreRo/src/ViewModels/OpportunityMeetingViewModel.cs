@@ -9,6 +9,7 @@ namespace ObreRo.ViewModels
 	{
         public string TimePeriodText { get; set; }
         public string DatePeriodText { get; set; }
+        public bool HasDate => Model?.StartDate != null;
         OpportunityMeetingDTO _model;
         public OpportunityMeetingDTO Model 
         {

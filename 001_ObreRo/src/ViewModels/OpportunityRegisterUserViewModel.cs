@@ -19,6 +19,7 @@ namespace ObreRo.ViewModels
         public int UserId { get; set; }
         public string FirstName { get; set; }
         public string LastName { get; set; }
+        public UserDTOBase UserDTO { get; set; }
 
         /// <summary>
         /// This is the first entry, which holds the pages of every questionnaire after the merge in
@@ -135,6 +136,7 @@ namespace ObreRo.ViewModels
             }
 
             Title = FirstName + " " + LastName;
+            UserDTO = user.UserId == UserId ? user : user.FamilyMembers?.FirstOrDefault(x => x.UserId == UserId);
             // The " (Me)" suffix is added only when the registrant is the locally stored user.
             if (user.UserId == UserId)
             {

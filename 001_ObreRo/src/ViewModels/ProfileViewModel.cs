@@ -75,6 +75,7 @@ namespace ObreRo.ViewModels
                 {
                     Text = "To delete your account and remove all of your personal information, including any content you have posted, click the confirm button below. If you choose to proceed, all of your information will be removed except for any records required to be kept by applicable law. This action CANNOT BE UNDONE. If you simply wish to sign out, use the Log Out function instead.",
                     Status = TaskStatuses.Success,
+                    IsConfirmPopup = true,
                 };
 
                 App.Instance.ViewModel.ConfirmationPopupViewModel = confirmationViewModel;
