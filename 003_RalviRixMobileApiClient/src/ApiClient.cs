@@ -70,7 +70,7 @@ namespace RalviRix.Mobile.Api.Client
 		{
 			var response = await RequestAsync("v1/account/belvonex/login", Method.POST, model);
 
-			if (response.StatusCode != HttpStatusCode.OK)
+			if (response?.StatusCode != HttpStatusCode.OK)
 				throw new ApiException(response);
 
 			var result = JsonConvert.DeserializeObject<LoginResultDTO>(response.Content);
@@ -94,7 +94,7 @@ namespace RalviRix.Mobile.Api.Client
                 password = model.Password
             }, null, "application/x-www-form-urlencoded");
 
-            if (response.StatusCode != HttpStatusCode.OK)
+            if (response?.StatusCode != HttpStatusCode.OK)
                 throw new ApiException(response);
 
             var result = JsonConvert.DeserializeObject<LoginResultDTO>(response.Content);
@@ -111,7 +111,7 @@ namespace RalviRix.Mobile.Api.Client
         {
             var response = await RequestAsync("v1/account/apple/login", Method.POST, model);
 
-            if (response.StatusCode != HttpStatusCode.OK)
+            if (response?.StatusCode != HttpStatusCode.OK)
                 throw new ApiException(response);
 
             var result = JsonConvert.DeserializeObject<LoginResultDTO>(response.Content);
@@ -127,7 +127,7 @@ namespace RalviRix.Mobile.Api.Client
 		{
             var response = await RequestAsync("v1/account/fb/login", Method.POST, model);
 
-            if (response.StatusCode != HttpStatusCode.OK)
+            if (response?.StatusCode != HttpStatusCode.OK)
                 throw new ApiException(response);
 
             var result = JsonConvert.DeserializeObject<LoginResultDTO>(response.Content);
@@ -181,7 +181,7 @@ namespace RalviRix.Mobile.Api.Client
 		{
 			var response = await RequestAsync("v1/account/belvonex/confirmemail", Method.POST, model);
 
-			if (response.StatusCode != HttpStatusCode.OK)
+			if (response?.StatusCode != HttpStatusCode.OK)
 				throw new ApiException(response);
 
 			return true;
@@ -191,7 +191,7 @@ namespace RalviRix.Mobile.Api.Client
 		{
 			var response = await RequestAsync("v1/account/belvonex/forgotpassword", Method.POST, model);
 
-			if (response.StatusCode != HttpStatusCode.OK)
+			if (response?.StatusCode != HttpStatusCode.OK)
 				throw new ApiException(response);
 
 			return true;

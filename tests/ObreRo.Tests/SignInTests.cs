@@ -109,6 +109,10 @@ namespace ObreRo.Tests
         {
             await using var app = await StartAndTap("Skip for now");
             app.Run("tap \"Log In or Create Account\"");
+            // Facebook answers the phone's log-in as cancelled: the attempt ends with its alert.
+            app.OnMain(() => { Top().SignInWithFacebookCommand.Execute(null); return 0; });
+            Assert.Contains("Failed to sign in with facebook. User cancelled the Facebook authentication", app.Run("wait 500"));
+            app.Run("tap \"OK\"");
             Assert.Contains("didn't find an account with that username", LogIn(app, "jane", "wrong-one"));
             Type(app, "Password", "Volunteer1!");
             app.Run("tap \"Log In\"");

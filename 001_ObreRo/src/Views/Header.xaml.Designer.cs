@@ -9,8 +9,8 @@ namespace ObreRo.Views {
             set { SetValue(TransparentProperty, value); }
         }
         
-        public global::Xamarin.Forms.Command MoreCommand {
-            get { return (global::Xamarin.Forms.Command)GetValue(MoreCommandProperty); }
+        public global::System.Windows.Input.ICommand MoreCommand {
+            get { return (global::System.Windows.Input.ICommand)GetValue(MoreCommandProperty); }
             set { SetValue(MoreCommandProperty, value); }
         }
         
@@ -23,6 +23,9 @@ namespace ObreRo.Views {
                 if (!(transparent)) {
                     object accent;
                     path.BackgroundColor = ((global::Xamarin.Forms.Application.Current.Resources.TryGetValue("Accent2", out accent)) ? ((global::Xamarin.Forms.Color)(accent)) : global::Xamarin.Forms.Color.White);
+                }
+                else {
+                    path.ClearValue(global::Xamarin.Forms.VisualElement.BackgroundColorProperty);
                 }
             }
         });

@@ -9,7 +9,7 @@ namespace ObreRo.Views
         /// <summary>
         /// The value is kept but not read anywhere in this class; it defaults to zero.
         /// </summary>
-        public static readonly BindableProperty ExtraMarginYProperty = BindableProperty.Create("ExtraMarginY", typeof(double), typeof(PromptSidebarDialogView), 0.0);
+        public static readonly BindableProperty ExtraMarginYProperty = BindableProperty.Create("ExtraMarginY", typeof(double), typeof(KeyboardAvoidingGrid), 0.0);
         public double ExtraMarginY
         {
             get { return (double)GetValue(ExtraMarginYProperty); }

@@ -75,7 +75,7 @@ namespace ObreRo.Views
             // earlier frame.
             canvas.Clear();
 
-            var backgroundPaint = new SKPaint
+            using var backgroundPaint = new SKPaint
             {
                 Style = SKPaintStyle.StrokeAndFill,
                 Color = BackgroundColor.ToSKColor()
@@ -90,7 +90,7 @@ namespace ObreRo.Views
             // Zero or negative thickness draws no outline.
             if (Thickness > 0)
             {
-                var paint = new SKPaint
+                using var paint = new SKPaint
                 {
                     Style = SKPaintStyle.Stroke,
                     Color = BorderColor.ToSKColor(),

@@ -45,6 +45,10 @@ namespace ObreRo.Views {
         
         protected override void OnBindingContextChanged() {
             base.OnBindingContextChanged();
+            if (_viewModel != null)
+            {
+                _viewModel.PropertyChanged -= ViewModelOnPropertyChanged;
+            }
             _viewModel = this.BindingContext as ObreRo.ViewModels.PromptDialogViewModel;
             if (_viewModel != null)
             {
@@ -60,7 +64,7 @@ namespace ObreRo.Views {
                 Xamarin.Forms.Device.BeginInvokeOnMainThread(
                     async () =>
                     {
-                        System.Threading.Tasks.Task.Delay(100).Wait();
+                        await System.Threading.Tasks.Task.Delay(100);
                         Editor.Focus();
                     });
                 

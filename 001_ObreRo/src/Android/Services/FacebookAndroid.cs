@@ -46,8 +46,8 @@ namespace ObreRo.Android.Services
         {
 
             Profile currentProfile = null;
-            // Both branches give null, so the tracker and callback manager are never set up here
-            // and mCallbackManager stays null.
+            // Both branches give null, so the profile tracker is never set up here; the callback
+            // manager is, so login results reach OnSuccess, OnCancel and OnError.
             currentProfile = Vars.UseProductionServer? null: null;
             if(currentProfile!=null)
             {
@@ -58,9 +58,9 @@ namespace ObreRo.Android.Services
                 {
                     Log("You are logged in!");
                 }
-                mCallbackManager = CallbackManagerFactory.Create();
-                LoginManager.Instance.RegisterCallback(mCallbackManager, this);
             }
+            mCallbackManager = CallbackManagerFactory.Create();
+            LoginManager.Instance.RegisterCallback(mCallbackManager, this);
         }
 
         public void OnCancel()
@@ -110,7 +110,6 @@ namespace ObreRo.Android.Services
         public void OnActivityResult(int requestCode, int resultCode, Intent data)
         {
             Log("Processing Callback...");
-            // Throws a NullReferenceException while Setup leaves mCallbackManager unset.
             mCallbackManager.OnActivityResult(requestCode, resultCode, data);
         }
 
@@ -136,6 +135,11 @@ namespace ObreRo.Android.Services
         {
             Log($"jsonobject from facebook json Graph is: {jobject} ");
             Log($"GraphResponse from facebook json Graph is: {response} ");
+            if (jobject == null)
+            {
+                OnFail?.Invoke("Could not read the Facebook profile");
+                return;
+            }
             // Sign-in is reported only once the Graph call returns, not when login itself
             // succeeds.
             OnSignIn?.Invoke(ToMeta(jobject));
