@@ -124,7 +124,7 @@ namespace ObreRo.ViewModels
 
             var now = DateTime.Now;
             now = now.ToUniversalTime();
-            DateCreatedHumanizedText = now.Subtract(DateCreated.ToUniversalTime()).TotalSeconds < 45 ? (DateTime.Now.Subtract(new TimeSpan(45 * 1000))).ToUniversalTime().Humanize() : DateCreated.ToUniversalTime().Humanize();
+            DateCreatedHumanizedText = now.Subtract(DateCreated.ToUniversalTime()).TotalSeconds < 45 ? (DateTime.Now.Subtract(TimeSpan.FromSeconds(45))).ToUniversalTime().Humanize() : DateCreated.ToUniversalTime().Humanize();
             var local = ProfileDataSource.Instance.GetLocal();
 
             // Read from the local profile at load time. If the user logs in later, ownership stays

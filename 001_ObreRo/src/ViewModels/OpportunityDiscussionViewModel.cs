@@ -144,9 +144,10 @@ namespace ObreRo.ViewModels
 
             Comments.LoadMoreFunc = FetchMoreCommentsAsync;
 
-            // Runs off the UI thread. The profile is loaded before the discussion so
-            // CurrentUserProfileUrl has a value when the properties update.
-            _ = Task.Run(async () =>
+            // Runs on the UI thread, since the fetches change the bound lists. The profile is
+            // loaded before the discussion so CurrentUserProfileUrl has a value when the
+            // properties update.
+            _ = Device.InvokeOnMainThreadAsync(async () =>
             {
                 if (IsLoggedIn)
                 {
@@ -156,7 +157,8 @@ namespace ObreRo.ViewModels
 
                 await FetchDiscussionAsync();
 
-                Status = RedCorners.Models.TaskStatuses.Ready;
+                if (Status != RedCorners.Models.TaskStatuses.Error)
+                    Status = RedCorners.Models.TaskStatuses.Ready;
             });
         }
 
@@ -301,9 +303,8 @@ namespace ObreRo.ViewModels
                     var comments = await App.Instance.Client
                         .OpportunityDiscussionPinnedCommentsAsync(OpportunityId);
 
-                    // An empty pinned list is reported as Error, and the old PinnedComments are
-                    // kept because Clear runs only when results arrive.
-                    if (comments != null && comments.Count > 0)
+                    // An empty pinned list clears the old PinnedComments.
+                    if (comments != null)
                     {
                         Status = RedCorners.Models.TaskStatuses.Ready;
 
@@ -437,7 +438,7 @@ namespace ObreRo.ViewModels
                     }
                 }
             }
-            catch (ApiException)
+            catch (Exception)
             {
                 App.Instance.DisplayAlert("Error", "Could not post a new comment.", "OK");
             }

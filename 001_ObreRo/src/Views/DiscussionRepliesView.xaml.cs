@@ -35,6 +35,7 @@ public partial class DiscussionRepliesView : ContentView2
         // Unsubscribing here drops MessagingCenter's reference to this view, so scroll requests
         // stop reaching a stopped view.
         UnsubscribeFromModelMessages();
+        listview.SizeChanged -= OnSizeChanged;
     }
 
     private void OnSizeChanged(object sender, EventArgs e)
