@@ -55,6 +55,10 @@ namespace ObreRo.Tests
             Assert.Equal("Janet", saved.FirstName);
             Assert.EndsWith("profile.png", saved.PhotoUrl);
             Assert.Equal("To give back", (await jane.GetMemberInfo()).Questions.Single(q => q.QuestionId == 3).Value);
+            await app.Server.StopAsync(); // the member info no longer loads
+            var failed = app.Run("tap \"Edit Profile\"") + app.Run("tap \"Save\"");
+            Assert.DoesNotContain("[phone] crash", failed);
+            Assert.Contains("could not be saved.", failed);
         }
 
         [Fact]
@@ -132,6 +136,11 @@ namespace ObreRo.Tests
             Assert.Contains("label \"03 / 14 / 1986\"", summary);
             var answers = (await (await ClientAsync(app)).GetMemberInfo()).Questions.ToDictionary(q => q.QuestionId, q => q.Value);
             Assert.Equal(("To give back", "L", "E-mail", "profile.png"), (answers[3], answers[4], answers[5], answers[8]));
+            await app.Server.StopAsync(); // the member info no longer loads
+            app.Run("tap \"times\"");
+            app.Run("tap \"More\"");
+            var edit = app.Run("tap \"Lifeplan\"") + app.Run("tap \"Edit\"") + app.Run("tap \"Cancel\"") + app.Run("tap \"Edit\"") + app.Run("tap \"Save\"");
+            Assert.DoesNotContain("[phone] crash", edit);
         }
 
         [Fact]
@@ -148,6 +157,11 @@ namespace ObreRo.Tests
             Assert.Null(fresh.Value);
             fresh.LoadFromSettings();
             Assert.Equal("To give back", fresh.Value);
+            var file = new QuestionnaireViewModel(questionnaire.Model, questionnaire.UserId).Questions.OfType<QuestionFileViewModel>().Single();
+            file.LoadFromSettings(); // kept above with no file picked
+            Assert.False(file.HasResponse);
+            var reloaded = new QuestionnaireViewModel(questionnaire.Model, questionnaire.UserId) { Model = questionnaire.Model };
+            Assert.Equal((questionnaire.Pages.Count, questionnaire.Questions.Count), (reloaded.Pages.Count, reloaded.Questions.Count));
         }
 
         [Fact]

@@ -153,11 +153,12 @@ namespace ObreRo.DataSources
 
         /// <summary>
         /// Without a file, local stays null. Malformed JSON makes JsonConvert throw to the caller.
-        /// isLocked makes a concurrent save or ClearSaved return without touching the file.
+        /// A save or ClearSaved already writing is waited for; isLocked then makes a concurrent
+        /// save or ClearSaved return without touching the file.
         /// </summary>
         private async Task LoadAsync()
         {
-            isLocked = true;
+            lock (mySaveLock) isLocked = true;
 
             try
             {
@@ -184,7 +185,7 @@ namespace ObreRo.DataSources
         /// </summary>
         private void Load()
         {
-            isLocked = true;
+            lock (mySaveLock) isLocked = true;
 
             try
             {

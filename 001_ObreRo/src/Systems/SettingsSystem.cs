@@ -47,14 +47,18 @@ namespace ObreRo.Systems
                 return;
 
             isSaving = true;
-            await Task.Run(() =>
+            try
             {
-                Save();
-            });
-
-            // If Save throws, this line is skipped and isSaving stays true, so every later save is
-            // skipped.
-            isSaving = false;
+                await Task.Run(() =>
+                {
+                    Save();
+                });
+            }
+            finally
+            {
+                // Cleared even when Save throws, so a failed save does not block later ones.
+                isSaving = false;
+            }
         }
 
         public void Save()

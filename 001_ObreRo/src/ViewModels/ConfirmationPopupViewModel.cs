@@ -88,9 +88,10 @@ namespace ObreRo.ViewModels
             }
             catch (Exception e)
             {
-                // Exceptions are logged without showing any alert, and the busy flag is still
-                // cleared.
+                // Exceptions are logged and shown as the same error alert, and the busy flag is
+                // still cleared.
                 e.Log();
+                App.Instance.DisplayAlert("Error", $"There was an issue with deleting your account!", "OK");
             }
             finally
             {

@@ -110,7 +110,7 @@ namespace ObreRo.ViewModels
 
                 if (OrganizationHasLifeplan)
                 {
-                    MemberInfo.Questionnaire.Page.Edit();
+                    MemberInfo.Questionnaire?.Page.Edit();
                 }
 
                 // So we can revert if we cancel
@@ -123,7 +123,7 @@ namespace ObreRo.ViewModels
         public Command CancelEditCommand =>
             new Command(() =>
             {
-                if (OrganizationHasLifeplan)
+                if (OrganizationHasLifeplan && MemberInfo.Questionnaire != null)
                 {
                     MemberInfo.Questionnaire.Page.Revert();
                     MemberInfo.Questionnaire.IsEditMode = false;
@@ -147,7 +147,7 @@ namespace ObreRo.ViewModels
                 });
 
                 bool successUpdateMemberInfo = true;
-                if (OrganizationHasLifeplan)
+                if (OrganizationHasLifeplan && MemberInfo.Questionnaire != null)
                 {
                     // A failed validation stops here, before anything is sent, so neither part is
                     // saved.
@@ -173,7 +173,7 @@ namespace ObreRo.ViewModels
 
                 if (successUpdateMemberInfo && successUpdateUserInterests)
                 {
-                    if (OrganizationHasLifeplan)
+                    if (OrganizationHasLifeplan && MemberInfo.Questionnaire != null)
                     {
                         MemberInfo.Questionnaire.IsEditMode = false;
                     }

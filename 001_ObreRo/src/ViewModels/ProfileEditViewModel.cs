@@ -113,7 +113,7 @@ namespace ObreRo.ViewModels
                     return string.Empty;
                 // Month, day and two-digit year, so a birth date of 3 February 1985 shows as
                 // 02/03/85.
-                return BirthDate.ToString("MM/dd/yy");
+                return BirthDate.ToString("MM/dd/yy", System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 
@@ -156,7 +156,7 @@ namespace ObreRo.ViewModels
             await base.RefreshAsync();
 
             // Member info is only built when a profile is cached locally; otherwise MemberInfo
-            // stays null and saving skips it.
+            // stays null and saving skips it, as it does when the questionnaire did not load.
             if (await ProfileDataSource.Instance.GetLocalAsync() is not null && OrganizationHasMemberQuestions)
             {
                 MemberInfo = new();
@@ -216,7 +216,7 @@ namespace ObreRo.ViewModels
                         var memberInfoUpdateSuccess = true;
                         var memberInterestsUpdateSuccess = true;
 
-                        if (OrganizationHasMemberQuestions && MemberInfo is not null)
+                        if (OrganizationHasMemberQuestions && MemberInfo?.Questionnaire is not null)
                         {
                             memberInfoUpdateSuccess = await SaveMemberInfo();
                         }
@@ -235,6 +235,17 @@ namespace ObreRo.ViewModels
                           App.Instance.ViewModel.Home.UpdateProfileProgressStatusView();
                           Parent.UpdateProperties();
                         }
+                    }
+                    catch (Exception e)
+                    {
+                        e.Log();
+                        EventAggregatorService.Instance.SendMessage(new ToastEventModel()
+                        {
+                            Title = "Profile could not be saved.",
+                            Description = "An error occurred. Please try again.",
+                            Type = ToastType.Error,
+                            Icon = "times.png"
+                        });
                     }
                     finally
                     {

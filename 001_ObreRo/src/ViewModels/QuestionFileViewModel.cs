@@ -202,12 +202,11 @@ namespace ObreRo.ViewModels
             
             Base64 = dto.FileBase64;
             // The stream factory runs lazily and reads Base64 at that time, so a later change to
-            // Base64 changes what this source decodes; a null or empty value will fail only when
-            // the image is loaded.
-            FileImageSource = Xamarin.Forms.ImageSource.FromStream(() =>
+            // Base64 changes what this source decodes; a response with no content gets no preview.
+            FileImageSource = Base64.HasValue() ? Xamarin.Forms.ImageSource.FromStream(() =>
             {
                 return new MemoryStream(Convert.FromBase64String(Base64));
-            });
+            }) : null;
         }
 
         /// <summary>

@@ -101,11 +101,14 @@ namespace ObreRo.ViewModels
         }
         /// <summary>
         /// Questions are grouped into pages in document order: each Header starts a new page, and
-        /// everything before the first Header goes to an unnamed initial page.
+        /// everything before the first Header goes to an unnamed initial page. A new model replaces
+        /// the pages and questions of the previous one.
         /// </summary>
         private void LoadModel(QuestionnaireDTO model)
         {
             _model = model;
+            Pages.Clear();
+            Questions.Clear();
             QuestionnairePageViewModel page = null;
             Action<QuestionViewModelBase> addQuestion = q =>
             {

@@ -161,10 +161,24 @@ namespace ObreRo.ViewModels
 			get { return Interests?.Count > 0; }
 		}
 
-		public override void Refresh()
+		public override async void Refresh()
 		{
 			base.Refresh();
-			_ = FetchAsync();
+			try
+			{
+				await FetchAsync();
+			}
+			catch (Exception)
+			{
+				Status = TaskStatuses.Failure;
+				EventAggregatorService.Instance.SendMessage(new ToastEventModel
+				{
+					Title = "User interests could not be loaded.",
+					Description = "An error occurred. Please try again.",
+					Type = ToastType.Error,
+					Icon = "times.png"
+				});
+			}
 		}
 
 		public async Task FetchAsync()

@@ -60,10 +60,10 @@ namespace ObreRo.Views
 
 			tap.Tapped += (s, e) =>
 			{
-				// Flipping the hidden RadioButton, not IsChecked directly, lets the platform
+				// Checking the hidden RadioButton, not IsChecked directly, lets the platform
 				// RadioButton clear the other tiles sharing its GroupName; the two-way binding
-				// then carries the change back into IsChecked.
-				radio.IsChecked = !radio.IsChecked;
+				// then carries the change back into IsChecked. A tap never unchecks a tile.
+				radio.IsChecked = true;
 			};
 		}
 	}

@@ -158,7 +158,7 @@ namespace ObreRo.Views
             }
 
             label.TextColor = this.TextColor;
-            label.Text = this.Date.Value.ToString("MM / dd / yyyy");
+            label.Text = this.Date.Value.ToString("MM / dd / yyyy", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>

@@ -56,13 +56,17 @@ namespace ObreRo.Views
 
             dict.Add(QuestionType.PassportPhoto, () => new QuestionSummaryPassportView());
 
-            // A question type with no entry leaves the previous Content in place rather than
-            // clearing it, so a recycled view can still show the layout of an earlier question.
+            // A question type with no entry clears the panel, so a recycled view never keeps the
+            // layout of an earlier question.
             if (dict.TryGetValue(viewModel.Model.QuestionType, out contentFunc))
             {
                 // Each call builds a fresh view, which inherits this view's BindingContext and so
                 // binds to the same view model.
                 Content = contentFunc();
+            }
+            else
+            {
+                Content = null;
             }
         }
     }
