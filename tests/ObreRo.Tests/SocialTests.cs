@@ -3,8 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using AndroidX.Work;
 using Microsoft.Extensions.DependencyInjection;
 using RalviRix.Mobile.Models.Comments;
 using RalviRix.Mobile.Models.Stories;
@@ -98,11 +100,23 @@ namespace ObreRo.Tests
                 State(s).Stories.Add(new StoryDTO { StoryID = State(s).NextId(), UserID = 3, Title = "Day " + i, Message = "Notes", DateCreated = DateTime.UtcNow, Images = new List<StoryImageDTO>() });
             s.Run("tap \"Stories\"");
             Assert.Contains("Sunrise at Coney Island", s.Run("wait 1000")); // the oldest, on the second page
+            var offMain = false; // a list on screen changed off the UI thread
+            s.OnMain(() =>
+            {
+                var stories = App.Instance.ViewModel.Stories;
+                stories.Items.CollectionChanged += (_, _) => offMain |= Device.IsInvokeRequired;
+                stories.RefreshCommand.Execute(null);
+                stories.RefreshCommand.Execute(null); // pulled again while the first pull loads
+                return 0;
+            });
+            s.Run("wait 1500");
+            Assert.Equal((14, 14, false), s.OnMain(() => (App.Instance.ViewModel.Stories.Items.Count, App.Instance.ViewModel.Stories.Items.Select(x => x.Id).Distinct().Count(), offMain)));
             s.Run("tap \"Sunrise at Coney Island\"");
             Assert.Contains("Similar stories", s.Run("wait 1500"));
             var dots = s.OnMain(() =>
             {
                 var page = Walk(App.Instance.MainPage.Navigation.ModalStack[^1]).ToList();
+                ((ViewModels.StoryViewModel)page.OfType<Views.StoryDetailsView>().Single().BindingContext).Comments.CollectionChanged += (_, _) => offMain |= Device.IsInvokeRequired;
                 var carousel = page.OfType<CarouselView>().Single();
                 carousel.CurrentItem = ((IList)carousel.ItemsSource)[1]; // the user swipes to the second photo
                 return page.OfType<Views.DotsView>().Single();
@@ -112,6 +126,7 @@ namespace ObreRo.Tests
             s.Run($"type {At(screen, "editor \"Type your comment...\"")} Lovely sunrise");
             s.Run($"tap {At(screen, "editor \"Type your comment...\"") + 1}");
             Assert.Contains("3 comments", s.Run("wait 1000"));
+            Assert.False(offMain);
             var comment = State(s).Comments.Single(c => c.Message == "Lovely sunrise");
             Assert.Equal((1, 1), (comment.StoryID, comment.UserID));
         }
@@ -126,9 +141,19 @@ namespace ObreRo.Tests
             File.WriteAllBytes(Path.Combine(folder, "boardwalk.png"), png);
             s.Run("tap \"Stories\"");
             s.Run("tap \"pluscircledefault\"");
+            s.Run("pick"); // the user backs out of the camera
+            s.Run("tap \"Add pictures\"");
+            Assert.DoesNotContain("[dialog] Error", s.Run("tap \"Take a Photo\""));
             s.Run("pick " + Path.Combine(folder, "bottle.png"));
             s.Run("tap \"Add pictures\"");
             s.Run("tap \"Choose from Gallery\"");
+            s.OnMain(() =>
+            {
+                // a drop on the delete target while no picture is being dragged
+                ((ViewModels.NewStoryViewModel)App.Instance.MainPage.Navigation.NavigationStack[^1].BindingContext).ImageItems.ItemDroppedOnDelete.Execute(null);
+                return 0;
+            });
+            Assert.DoesNotContain("[phone] crash", s.Run("wait 500"));
             s.Run("tap \"Link opportunity\"");
             var screen = s.Run("tap \"Coney Island Beach Cleanup\""); // from jane's completed opportunities
             s.Run($"type {At(screen, "entry \"Story title\"")} Bottle on the beach");
@@ -138,7 +163,7 @@ namespace ObreRo.Tests
             Assert.Contains("Story successfully submitted", screen);
             var story = stories.Single(x => x.Title == "Bottle on the beach");
             Assert.Equal((5, Message), (story.ProjectId, story.Message));
-            Assert.Matches(@"image http://\S+/media/\d+-bottle\.png\s+\d+ label ""Bottle on the beach""", s.Run("wait 500"));
+            Assert.Matches(@"image http://\S+/media/\d+-bottle\.jpg\s+\d+ label ""Bottle on the beach""", s.Run("wait 500"));
 
             s.Run("tap \"Bottle on the beach\"");
             s.Run("tap \"bigdots\"");
@@ -146,12 +171,22 @@ namespace ObreRo.Tests
             s.Run("pick " + Path.Combine(folder, "boardwalk.png"));
             s.Run("tap \"Add pictures\"");
             screen = s.Run("tap \"Choose from Gallery\"");
-            s.Run($"tap {At(screen, @"boardwalk\.png\s+(\d+) frame")}");
+            s.Run($"tap {At(screen, @"boardwalk\.jpg\s+(\d+) frame")}");
             s.Run("tap \"Set as cover photo\"");
             screen = s.Run("tap \"Save\"") + WaitFor(s, () => story.Images.Count() == 2);
             Assert.Contains("Story successfully updated", screen);
-            Assert.Matches(@"-boardwalk\.png \S+-bottle\.png$", string.Join(" ", story.Images.Select(i => i.Url))); // the cover first
+            Assert.Matches(@"-boardwalk\.jpg \S+-bottle\.jpg$", string.Join(" ", story.Images.Select(i => i.Url))); // the cover first
             s.Run("wait 4200"); // the toast closes (the popup stack outlives this phone)
+
+            // The worker as WorkManager runs it: done only once the story is sent, and failed (with a toast) when it was not.
+            Task<(Type, bool)> Work(string title, params string[] files) => Task.Run(() => (new ObreRo.Android.Services.StoryBackgroundWorker(global::Android.App.Application.Context,
+                (WorkerParameters)Activator.CreateInstance(typeof(WorkerParameters), BindingFlags.NonPublic | BindingFlags.Instance, null,
+                    new object[] { new Data.Builder().PutString("TITLE", title).PutString("MESSAGE", Message).PutStringArray("FILES", files).Build() }, null)).DoWork().GetType(),
+                stories.Any(x => x.Title == title)));
+            Assert.Equal((typeof(ListenableWorker.Result.Success), true), await Work("Sandcastles"));
+            Assert.Equal((typeof(ListenableWorker.Result.Failure), false), await Work("Lost photo", Path.Combine(folder, "gone.png"))); // the picked photo's file is gone
+            Assert.Contains("Story could not be submitted", s.Run("wait 500"));
+            s.Run("wait 4200");
         }
 
         [Fact]

@@ -94,8 +94,9 @@ namespace ObreRo.Models
 
         private async Task OnItemDroppedOnDelete()
         {
-            // First throws InvalidOperationException if no item is being dragged.
-            var itemToDelete = this.First(i => i.IsBeingDragged);
+            // A drop while no item is being dragged deletes nothing.
+            var itemToDelete = this.FirstOrDefault(i => i.IsBeingDragged);
+            if (itemToDelete == null) return;
 
             Remove(itemToDelete);
             await Task.Delay(300);

@@ -271,7 +271,7 @@ namespace ObreRo.Systems
                 }
                 else if (choice == buttons[1])
                 {
-                    var cts = new CancellationTokenSource();
+                    using var cts = new CancellationTokenSource();
                     var options = new MediaPickRequest(1, MediaFileType.Image);
                     options.PresentationSourceBounds = System.Drawing.Rectangle.Empty;
                     options.UseCreateChooser = true;
@@ -325,9 +325,8 @@ namespace ObreRo.Systems
                 return null;
 
             var file = await MediaGallery.CapturePhotoAsync(cts.Token);
-            // If capture is cancelled, file may be null; a null element would then fail in
-            // GetFilePaths when OpenReadAsync is called.
-            return new IMediaFile[] { file };
+            // A cancelled capture gives null, returned as null like the other cancellations.
+            return file == null ? null : new IMediaFile[] { file };
         }
 
         async Task<List<string>> GetFilePaths(FileResult[] files)
@@ -339,8 +338,8 @@ namespace ObreRo.Systems
 
                 string path;
                 // Only the name suffix is checked, so "jpg" and "png" match with or without a dot,
-                // and ".jpeg" does not match. Matched files are re-encoded as JPEG but keep their
-                // original name, so a .png name then holds JPEG data.
+                // and ".jpeg" does not match. Matched files are re-encoded as JPEG and saved under
+                // a .jpg name.
                 if (file.FileName.EndsWith("jpg", StringComparison.OrdinalIgnoreCase)
                     || file.FileName.EndsWith("png", StringComparison.OrdinalIgnoreCase))
                 {
@@ -348,7 +347,7 @@ namespace ObreRo.Systems
                     // FixImageOrientation leaves its output stream at the end after writing, so it
                     // must be rewound before saving.
                     newStream.Position = 0;
-                    path = await FileSystem.SaveToCacheAsync(newStream, file.FileName);
+                    path = await FileSystem.SaveToCacheAsync(newStream, System.IO.Path.ChangeExtension(file.FileName, ".jpg"));
                 } else {
                     path = await FileSystem.SaveToCacheAsync(stream, file.FileName);
                 }
@@ -367,10 +366,11 @@ namespace ObreRo.Systems
             {
                 using Stream stream = await file.OpenReadAsync();
                 // A blank name is replaced by a GUID so cache files cannot collide or end up named
-                // only ".ext".
-                string name = (string.IsNullOrWhiteSpace(file.NameWithoutExtension) ? Guid.NewGuid().ToString() : file.NameWithoutExtension) + "." + file.Extension;
+                // only ".jpg".
+                string name = (string.IsNullOrWhiteSpace(file.NameWithoutExtension) ? Guid.NewGuid().ToString() : file.NameWithoutExtension) + ".jpg";
 
-                // Every IMediaFile is treated as an image; a non-image would fail to decode here.
+                // Every IMediaFile is treated as an image, re-encoded as JPEG; a non-image would
+                // fail to decode here.
                 Stream newStream = FixImageOrientation(stream);
                 newStream.Position = 0;
 

@@ -100,7 +100,7 @@ namespace ObreRo.ViewModels
             {
                 Status = RedCorners.Models.TaskStatuses.Processing;
                 var bgTaskService = DependencyService.Get<IBackgroundTaskService>();
-                var message = Message.Replace("\r\n", "\r\n");
+                var message = System.Text.RegularExpressions.Regex.Replace(Message, @"\r?\n", "\r\n");
                 if (StoryId == null)
                 {
                     // The request is queued in the background, so the fields are cleared and the
@@ -212,6 +212,7 @@ namespace ObreRo.ViewModels
             }
             catch
             {
+                App.Instance.DisplayAlert("Error", "Could not add the pictures.", "OK");
             }
 
             IsLoadingImages = false;

@@ -22,6 +22,7 @@ namespace ObreRo.ViewModels
         public bool? AllowedContentPosting => App.Instance.AllowedContentPosting;
 
         private int page = 1;
+        private int refreshes;
         public StoriesViewModel()
         {
             Refresh();
@@ -30,14 +31,16 @@ namespace ObreRo.ViewModels
         public sealed override void Refresh()
         {
             page = 1;
+            refreshes++;
             IsEverythingLoaded = false;
 
-            // Set on every refresh so scrolling always pages through FetchMoreStoriesAsync.
-            Items.LoadMoreFunc = FetchMoreStoriesAsync;
+            // Set on every refresh so scrolling always pages through FetchMoreStoriesAsync, on the
+            // UI thread that owns Items.
+            Items.LoadMoreFunc = () => Device.InvokeOnMainThreadAsync(FetchMoreStoriesAsync);
 
-            // Runs off the UI thread; the constructor calls this too, so the first page starts
+            // Runs on the UI thread; the constructor calls this too, so the first page starts
             // loading on creation.
-            Task.Run(FetchMoreStoriesAsync);
+            Device.InvokeOnMainThreadAsync(FetchMoreStoriesAsync);
             UpdateProperties();
         }
 
@@ -51,6 +54,8 @@ namespace ObreRo.ViewModels
 
             try
             {
+                var refresh = refreshes;
+                var fetchPage = page;
                 // Only the first page clears the list and shows Working, so later pages append
                 // without flicker.
                 if (page == 1)
@@ -62,6 +67,10 @@ namespace ObreRo.ViewModels
                 // A null opportunity id asks for stories across all opportunities; page is 1-based
                 // and only advances after a non-empty page arrives.
                 var result = await App.Instance.Client.StoriesAsync(Opportunity?.OpportunityId, null, page);
+                // A fetch overtaken by a later refresh, or by another fetch of the same page, adds
+                // nothing.
+                if (refresh != refreshes || fetchPage != page)
+                    return;
                 if (result != null && result.Results != null)
                 {
                     Status = TaskStatuses.Success;

@@ -237,12 +237,13 @@ namespace ObreRo.ViewModels
 
         /// <summary>
         /// The fetch is started without awaiting it. Status is set to Ready right away, and the
-        /// background task then sets Loading, followed by Ready or Error.
+        /// fetch, run on the UI thread that owns Comments, then sets Loading, followed by Ready or
+        /// Error.
         /// </summary>
         public override sealed void Refresh()
         {
-            _ = Task.Run(FetchStoryDetailsAsync);
             Status = TaskStatuses.Ready;
+            _ = Device.InvokeOnMainThreadAsync(FetchStoryDetailsAsync);
         }
 
         /// <summary>

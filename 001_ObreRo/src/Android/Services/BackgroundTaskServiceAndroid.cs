@@ -39,9 +39,9 @@ namespace ObreRo.Android.Services
                 .SetInputData(storyData)
                 .Build();
                       
-            // Unique work with Keep means that while one story job is still pending or running, a
-            // new request under the same tag is dropped rather than queued.
-            WorkManager.Instance.BeginUniqueWork(IBackgroundTaskService.Tag, ExistingWorkPolicy.Keep, storyWorkRequest).Enqueue();
+            // Unique work with Append means that while one story job is still pending or running, a
+            // new request under the same tag is queued after it rather than dropped.
+            WorkManager.Instance.BeginUniqueWork(IBackgroundTaskService.Tag, ExistingWorkPolicy.Append, storyWorkRequest).Enqueue();
 
         }
     }
@@ -68,25 +68,26 @@ namespace ObreRo.Android.Services
 
         public override Result DoWork()
         {
-            // A story id of 0 or below means create; anything positive updates that story.
-            if (storyId <= 0)
+            try
             {
-                DoPostStoryRequest(title, message, projectId, files).ContinueWith(task =>
+                // A story id of 0 or below means create; anything positive updates that story.
+                if (storyId <= 0)
                 {
-                    // do nothing
-                });
+                    DoPostStoryRequest(title, message, projectId, files).GetAwaiter().GetResult();
+                }
+                else
+                {
+                    DoUpdateStoryRequest(storyId, title, message, files).GetAwaiter().GetResult();
+                }
             }
-            else
+            catch (Exception)
             {
-                DoUpdateStoryRequest(storyId, title, message, files).ContinueWith(task =>
-                {
-                    // do nothing
-                });
+                EventAggregatorService.Instance.SendMessage(new ToastEventModel{ Title = storyId <= 0 ? "Story could not be submitted" : "Story could not be updated", Description = "An error occurred. Please try again or contact the administrator.", Type = ToastType.Error, Icon = "times.png"});
+                return new ListenableWorker.Result.Failure();
             }
 
-            // Success is returned right away, before the upload tasks finish, so WorkManager never
-            // sees their outcome or retries them; results reach the user only through the toast
-            // messages.
+            // The work waits for the uploads and the story request, so WorkManager keeps it running
+            // until they end; their results reach the user through the toast messages.
             return new ListenableWorker.Result.Success();
         }
 
@@ -141,7 +142,8 @@ namespace ObreRo.Android.Services
                     // upload new media
                     var result = await App.Instance.Client.PostNewStoryImageAsync(file);
                     
-                    return result;
+                    // A failed upload gives null, which must not be posted as a story without it.
+                    return result ?? throw new InvalidOperationException("The image could not be uploaded.");
                 }
 
                 // stock media
