@@ -93,6 +93,16 @@ namespace ObreRo.Tests
             Assert.Contains("Please fill out the required fields.", refused);
             Assert.Contains("This field is required.", refused);
             Assert.Null(State(app).Reg(1, 2));
+            app.Run("tap \"OK\"");
+            app.Run("tap \"x\"");
+            Open(app, 2, "Register");
+            app.Run("tap \"Register\"");
+            Shows(app, "Who will be serving at this opportunity?");
+            app.Run("tap \"Jane Rivera (Me)\""); // only Leo, second in the list, serves
+            app.Run("tap \"Leo Rivera\"");
+            app.Run("tap \"Next\"");
+            app.Run("tap \"Next\"");
+            Assert.Matches("tick\\s+\\d+ label \"I want to serve every time.\"", app.Run("tap \"Edit\"")); // Leo's own dates
         }
 
         [Fact]
@@ -102,6 +112,14 @@ namespace ObreRo.Tests
             app.SignIn("sam", "Volunteer2!");
             Assert.Contains("Two tons of food sorted", Open(app, 2, "Register For More")); // its stories too
             var reg = State(app).Reg(2, 4);
+            var loaded = false; // a view that hooks Loaded after making a registration's view model
+            app.OnMain(() =>
+            {
+                var r = ((OpportunityViewModel)((Xamarin.Forms.ContentPage)App.Instance.MainPage.Navigation.ModalStack[^1]).Content.BindingContext).MyRegistrations.Registrations[0];
+                new OpportunityRegistrationViewModel(r.Model, r.Parent).Loaded += (s, e) => loaded = true;
+                return 0;
+            });
+            Assert.True(loaded);
             app.Run("tap \"Cancel\""); // the first upcoming slot, FB-1
             app.Run("tap \"Yes\"");
             Until(app, s => Slots(s) == 1);

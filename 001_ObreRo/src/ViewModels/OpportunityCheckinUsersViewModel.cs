@@ -65,7 +65,8 @@ namespace ObreRo.ViewModels
         private Dictionary<int, int> userIdToRegistrationScheduleId = new Dictionary<int, int>();
         /// <summary>
         /// Rebuilds Users from the profile and the opportunity's registrations. Users is always
-        /// replaced in the finally block, so on a failure it ends up empty rather than stale.
+        /// replaced in the finally block, so on a failure it ends up empty rather than stale; a
+        /// missing profile leaves Status Failed.
         /// </summary>
         private async Task PopulateUsersAsync()
         {
@@ -81,7 +82,7 @@ namespace ObreRo.ViewModels
                 currentUserId = null;
                 var profile = await DataSources.ProfileDataSource.Instance.GetAsync(false);
                 // A null profile means no user to check in; the method returns and the finally
-                // block still sets Success with an empty list.
+                // block publishes an empty list but keeps the Failed status.
                 if (profile == null)
                 {
                     Status = RedCorners.Models.TaskStatuses.Failed;
@@ -91,13 +92,12 @@ namespace ObreRo.ViewModels
                 currentUserId = profile.UserId;
 
                 // Get a list of family member ids
-                List<int> userIds = null;
+                List<int> userIds = new List<int> { profile.UserId };
                 Dictionary<int, FamilyMemberDTO> userFamilyLookup = new Dictionary<int, FamilyMemberDTO>();
                 if (profile?.FamilyMembers != null)
                 {
                     // Union removes duplicates, so the user appears once even if also listed as a
-                    // family member. When FamilyMembers is null, userIds stays null and the list
-                    // below stays empty.
+                    // family member. When FamilyMembers is null, userIds holds only the user.
                     userIds = new int[] { profile.UserId }.Union(profile.FamilyMembers.Select(x => x.UserId)).ToList();
                     foreach (var member in profile.FamilyMembers)
                     {
@@ -215,7 +215,8 @@ namespace ObreRo.ViewModels
             }
             finally
             {
-                Status = RedCorners.Models.TaskStatuses.Success;
+                if (Status != RedCorners.Models.TaskStatuses.Failed)
+                    Status = RedCorners.Models.TaskStatuses.Success;
                 Users = userList;
                 RaisePropertyChanged(nameof(Users));
                 UpdateProperties();

@@ -374,8 +374,9 @@ namespace ObreRo.ViewModels
 					{
 						if (Tab == Tabs.DateSelection)
 						{
-							// Not awaited; RegisterAsync switches to the Registering tab itself
-							// and reports its own errors.
+							// Not awaited; the Registering tab is shown at once so a second tap
+							// finds no Confirm, and RegisterAsync reports its own errors.
+							Tab = Tabs.Registering;
 							Task.Run(RegisterAsync);
 						}
 						return;
@@ -470,6 +471,9 @@ namespace ObreRo.ViewModels
 						}
 						else if (Tab == Tabs.Summary)
 						{
+							// Shown at once, so a second tap finds no Submit before the
+							// background task runs.
+							Tab = Tabs.Registering;
 							Task.Run(RegisterAsync);
 						}
 						else
@@ -582,7 +586,9 @@ namespace ObreRo.ViewModels
 			}
 			catch (Exception ex)
 			{
-				throw ex;
+				this.Status = RedCorners.Models.TaskStatuses.Error;
+				ErrorText = "Error loading this page.";
+				App.Instance.DisplayAlert("Error", ex.ToString(), "OK");
 			}
 			finally
 			{
@@ -651,9 +657,9 @@ namespace ObreRo.ViewModels
 		{
 			IsEditDateMode = true;
 
-            // Index into Users, not SelectedUsers; the two match only when every earlier user is
-            // selected.
-            SelectedUserIndex = Users.IndexOf(user);
+            // Index into SelectedUsers, which SelectedUser reads; Users also holds people who are
+            // not selected.
+            SelectedUserIndex = SelectedUsers.IndexOf(user);
             Tab = Tabs.DateSelection;
 
         }

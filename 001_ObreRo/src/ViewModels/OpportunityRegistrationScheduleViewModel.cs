@@ -37,7 +37,14 @@ namespace ObreRo.ViewModels
 		public Command CancelCommand {
 			get {
 				return new Command(async () => {
-					await CancelAsync(false);
+					try
+					{
+						await CancelAsync(false);
+					}
+					catch (Exception)
+					{
+						Status = RedCorners.Models.TaskStatuses.Failure;
+					}
 				});
 			}
 		}

@@ -103,7 +103,8 @@ namespace ObreRo.ViewModels
 
         /// <summary>
         /// Assumes Parent and its Opportunity are set; Opportunity is dereferenced without a null
-        /// check. Runs once from the constructor and ends by raising Loaded.
+        /// check. Runs once from the constructor and ends by posting Loaded to the main thread, so
+        /// a handler attached right after construction still receives it.
         /// </summary>
         void UpdateModel()
         {
@@ -183,7 +184,14 @@ namespace ObreRo.ViewModels
             }
 
             IsCancelingAll = true;
-            await App.Instance.Client.CancelOpportunityRegistrationAsync(Opportunity.Model.OpportunityId, Model.UserId);
+            try
+            {
+                await App.Instance.Client.CancelOpportunityRegistrationAsync(Opportunity.Model.OpportunityId, Model.UserId);
+            }
+            catch (Exception)
+            {
+                Status = RedCorners.Models.TaskStatuses.Failure;
+            }
             IsCancelingAll = false;
             Refresh();
             return;
@@ -219,7 +227,7 @@ namespace ObreRo.ViewModels
 
         protected virtual void OnLoaded()
         {
-            Loaded?.Invoke(this, System.EventArgs.Empty);
+            Device.BeginInvokeOnMainThread(() => Loaded?.Invoke(this, System.EventArgs.Empty));
         }
     }
 }

@@ -78,6 +78,8 @@ namespace ObreRo.ViewModels
                 else
                 {
                     Registrations = registrations.Select(x => new OpportunityRegistrationViewModel(x, this)).ToList();
+                    foreach (var registration in Registrations)
+                        registration.Loaded += Registration_Loaded;
                 }
             }
             finally

@@ -526,6 +526,10 @@ namespace ObreRo.ViewModels
                     Status = TaskStatuses.Failure;
                 }
             }
+            catch (Exception)
+            {
+                Status = TaskStatuses.Failure;
+            }
             finally
             {
                 // This runs on success, failure and exceptions alike, so bindings always see the

@@ -96,7 +96,9 @@ namespace ObreRo.Views
                     WidthRequest = 18,
                 };
                 // The indicator shares column 1 with the cancel frame, so both occupy the same
-                // cell and overlap.
+                // cell and overlap; it spins only while the row is busy, when the frame is hidden.
+                busyIndicator.SetBinding(ActivityIndicator.IsRunningProperty, "IsBusy");
+                busyIndicator.SetBinding(VisualElement.IsVisibleProperty, "IsBusy");
                 Grid.SetColumn(busyIndicator, 1);
 
                 return new StackLayout()

@@ -295,7 +295,7 @@ namespace ObreRo.Views {
                     Text = "Hide",
                     FontFamily = Vars.SemiBoldFont,
                     FontSize = (double)StaticResource("FontSizeL"),
-                    TextColor = (Color)StaticResource("Accent1"),
+                    TextColor = (Color)StaticResource("LinkAccent1"),
                     VerticalOptions = LayoutOptions.Center,
                 });
                 var hideIcon = new IconView {

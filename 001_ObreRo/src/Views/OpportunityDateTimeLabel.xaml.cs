@@ -27,8 +27,14 @@ namespace ObreRo.Views
             Update();
         }
 
+        OpportunityViewModel waitingOn;
+
         void Update()
         {
+            // A view model still waited on is let go first, so a new BindingContext frees the old one.
+            if (waitingOn != null)
+                waitingOn.PropertyChanged -= Opportunity_PropertyChanged;
+            waitingOn = null;
             if (this.BindingContext is OpportunityViewModel vm)
             {
                 if (vm.Model == null)
@@ -38,6 +44,7 @@ namespace ObreRo.Views
                     // only after Model is set, so the handler comes off on the first pass that
                     // renders.
                     vm.PropertyChanged += Opportunity_PropertyChanged;
+                    waitingOn = vm;
                     return;
                 }
                 else
