@@ -33,6 +33,8 @@ namespace ObreRo.Tests
             s.SignIn();
             Do(s, () => Main.Home.ShowCommand.Execute(null), 1500);
             var home = s.OnMain(() => Main.Home);
+            s.OnMain(() => { Main.Tab = MainViewModel.Tabs.Home; return home.Status = RedCorners.Models.TaskStatuses.Busy; }); // as while it loads
+            Assert.Contains("busy", s.Run("screen")); // the sections' loading indicators run
             Assert.Contains("Riverside Park Tree Planting", s.OnMain(() => home.UpcomingOpportunities.Select(x => x.Model.Name).ToList()));
             Assert.Equal("Leo Rivera", s.OnMain(() => home.FamilyOpportunities.Single().Name));
             Assert.NotEmpty(s.OnMain(() => home.RecommendedForYouOpportunities.ToList()));
@@ -41,6 +43,11 @@ namespace ObreRo.Tests
             Do(s, () => home.UpcomingOpportunities[0].DetailsCommand.Execute(null));
             Assert.Equal(s.OnMain(() => home.UpcomingOpportunities[0].Model.OpportunityId),
                 s.OnMain(() => ((OpportunityViewModel)((Xamarin.Forms.ContentPage)App.Instance.MainPage.Navigation.ModalStack[^1]).Content.BindingContext).Model.OpportunityId));
+            // The member's own entry comes back with a null list: the other sections still fill in.
+            App.Instance.Client.OnResponse += (_, r) => { if (r.Request.Resource == "v1/account/opportunities") { var a = JArray.Parse(r.Content); a[0]["Opportunities"] = null; r.Content = a.ToString(); } };
+            Do(s, () => home.RefreshCommand.Execute(null), 1500);
+            Assert.Empty(s.OnMain(() => home.UpcomingOpportunities.ToList()));
+            Assert.Equal("Leo Rivera", s.OnMain(() => home.FamilyOpportunities.Single().Name));
         }
 
         [Fact]
@@ -70,6 +77,20 @@ namespace ObreRo.Tests
             });
             Assert.True(results.IsEmpty && results.IsEverythingLoaded);
             Assert.Contains("No opportunities found for selected filters.", s.Run("screen"));
+            Do(s, () => results.FilterCommand.Execute(null));
+            Do(s, () =>
+            {
+                Main.Filter.Duration.Items.First(x => x.Title == "Ongoing Opportunity").ToggleCommand.Execute(null);
+                Main.Filter.CancelCommand.Execute(null);
+            });
+            Assert.Equal("All", s.OnMain(() => Main.Filter.Duration.SelectedItem.Title)); // Cancel puts back the type it opened with
+            Do(s, () => results.FilterCommand.Execute(null));
+            Do(s, () =>
+            {
+                Main.Filter.ZipCode = "10001";
+                Main.Filter.ResetCommand.Execute(null);
+            });
+            Assert.Null(s.OnMain(() => results.Filters.latitude)); // Reset drops the typed zip code too
         }
 
         [Fact]
@@ -107,6 +128,21 @@ namespace ObreRo.Tests
             Assert.Equal(new[] { "Food Bank Sorting Shifts" }, Names(s, () => browse.SelectedOrganization.Opportunities));
             s.OnMain(() => { browse.SelectedOrganization.WebsiteCommand.Execute(null); return 0; });
             Assert.Contains("[phone] open https://", s.Run("wait 300"));
+            Do(s, () =>
+            {
+                browse.ShowRoot();
+                browse.LocationFilters.SelectedDistanceFilterTitle = "10 Miles";
+                browse.LocationFilters.ZipCode = "10001";
+                browse.BrowseLocationOpportunitiesCommand.Execute(null);
+            });
+            Assert.Equal(CategoriesViewModel.Tabs.LocationSearch, s.OnMain(() => browse.Tab));
+            Do(s, () =>
+            {
+                browse.OnBack();
+                browse.LocationFilters.ZipCode = "99999";
+                browse.BrowseLocationOpportunitiesCommand.Execute(null);
+            });
+            Assert.Equal(CategoriesViewModel.Tabs.Root, s.OnMain(() => browse.Tab)); // an unknown zip code searches no earlier location
         }
     }
 }

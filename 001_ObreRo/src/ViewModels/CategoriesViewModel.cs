@@ -102,13 +102,13 @@ namespace ObreRo.ViewModels
 
         private async Task FetchAsync()
         {
+            // A second concurrent fetch returns early, before the try, so it leaves the flag and
+            // status of the running fetch alone.
+            if (_isFetching) return;
+            _isFetching = true;
+
             try
             {
-                // A second concurrent fetch returns early, but its finally block still resets the
-                // flag and status to fetched.
-                if (_isFetching) return;
-                _isFetching = true;
-
                 Status = RedCorners.Models.TaskStatuses.Fetching;
                 UpdateProperties();
 

@@ -17,7 +17,7 @@ namespace ObreRo.ViewModels
         public CategoryDTO Model
         {
             get => _model;
-            set => LoadModel(value);
+            set { LoadModel(value); UpdateProperties(); }
         }
 
         public string Title { get; set; }

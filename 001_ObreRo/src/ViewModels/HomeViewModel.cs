@@ -92,7 +92,7 @@ namespace ObreRo.ViewModels
                                 // Entries whose UserId matches the signed-in user become that
                                 // user's own upcoming list. Null opportunities are dropped so that
                                 // each view model gets a real item.
-                                upcomingOpportunities = accountOpportunitiesResult.Where(x => x.UserId == profile.UserId)
+                                upcomingOpportunities = accountOpportunitiesResult.Where(x => x.UserId == profile.UserId && x.Opportunities != null)
                                     .SelectMany(x => x.Opportunities)
                                     .Where(x => x != null)
                                     .Select(x => new OpportunityViewModel(x, profile) { UserId = profile.UserId, RefreshParentCommand = RefreshCommand })
@@ -178,9 +178,10 @@ namespace ObreRo.ViewModels
                     async () =>
                     {
                         // Runs after the upcoming collection has been refilled, so discussion
-                        // details are fetched only for the current approved items. They are
+                        // details are fetched only for the current approved items, which are
+                        // read on the main thread where the collection changes. They are
                         // fetched one at a time, not in parallel.
-                        foreach (var opportunity in UpcomingOpportunities.Where(uo => uo.IsApproved == true))
+                        foreach (var opportunity in await Device.InvokeOnMainThreadAsync(() => UpcomingOpportunities.Where(uo => uo.IsApproved == true).ToList()))
                         {
                             await opportunity.OpportunityDiscussionViewModel.FetchDiscussionDetailsAsync();
                         }

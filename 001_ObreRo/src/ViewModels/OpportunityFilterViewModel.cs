@@ -435,6 +435,8 @@ namespace ObreRo.ViewModels
 
             App.Instance.RunOnUI(() =>
             {
+                PartnerOrganization.Items.Clear();
+
                 foreach (var result in results)
                 {
                     PartnerOrganization.Items.Add(new QuestionSelectiveItemViewModel(new OrganizationViewModel(result), PartnerOrganization)
@@ -457,8 +459,8 @@ namespace ObreRo.ViewModels
 
             App.Instance.RunOnUI(() =>
             {
-                // Cleared before filling, while organizations are only appended; this relies on
-                // the single successful fetch.
+                // Cleared before filling, like the organizations, so a repeated fetch adds no
+                // duplicates.
                 Categories.Clear();
 
                 foreach (var result in results)
@@ -587,9 +589,11 @@ namespace ObreRo.ViewModels
                 else
                 {
                     App.Instance.DisplayAlert("Error", "Could not find a location for zip code: " + ZipCode, "OK");
-                    // On a failed lookup the zip code reverts to the fixed one, but latitude and
-                    // longitude keep their earlier values and are still sent.
+                    // On a failed lookup the zip code reverts to the fixed one, and the earlier
+                    // latitude and longitude are dropped so no other location is sent.
                     ZipCode = selectedZipCode;
+                    latitude = null;
+                    longitude = null;
                 }
             }
 
@@ -644,15 +648,17 @@ namespace ObreRo.ViewModels
                 OpportunityMeetingType = filters.MeetingType;
             }
 
-            if (filters?.OpportunityType != null && filters.OpportunityType != OpportunitySearchType.All)
+            if (filters?.OpportunityType != null)
             {
                 Duration.Items.ForEach(x => x.IsChecked = ConvertDurationToOpportunityType(x) == filters.OpportunityType);
             }
 
-            // Without a fixed zip code, the zip code is looked up from the stored coordinates in
-            // the background and without alerts; with no coordinates this does nothing.
+            // Without a fixed zip code, the zip code is cleared and looked up from the stored
+            // coordinates in the background and without alerts; with no coordinates it stays
+            // empty.
             if (selectedZipCode.HasValue() == false)
             {
+                ZipCode = null;
                 Task.Run(() => FindZipCodeAsync(true));
             }
 

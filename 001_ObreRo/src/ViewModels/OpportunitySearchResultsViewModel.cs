@@ -238,7 +238,7 @@ namespace ObreRo.ViewModels
                     opportunitiesPage = page + 1;
                 });
             }
-            catch { /* Do nothing */ }
+            catch { Status = TaskStatuses.Error; }
             finally
             {
                 // Runs on every path, including the early returns and caught errors, so the bound

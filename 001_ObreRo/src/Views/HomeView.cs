@@ -146,7 +146,9 @@ namespace ObreRo.Views {
 			// whole list is hidden.
 			upcomingList.SetValue (BindableLayout.EmptyViewProperty, upcomingEmpty);
 			upcomingSection.Children.Add (upcomingList);
-			upcomingSection.Children.Add (new ActivityIndicator ());
+			var upcomingBusy = new ActivityIndicator ();
+			upcomingBusy.SetBinding (ActivityIndicator.IsRunningProperty, new Binding ("IsBusy"));
+			upcomingSection.Children.Add (upcomingBusy);
 			mainStack.Children.Add (upcomingSection);
 
 			// Recommended for you
@@ -206,7 +208,9 @@ namespace ObreRo.Views {
 			((IDataTemplate)recommendationTemplate).LoadTemplate = recommendationTemplateLoader.LoadDataTemplate;
 			recommendationsCarousel.SetValue (ItemsView<Cell>.ItemTemplateProperty, recommendationTemplate);
 			recommendationsSection.Children.Add (recommendationsCarousel);
-			recommendationsSection.Children.Add (new ActivityIndicator ());
+			var recommendationsBusy = new ActivityIndicator ();
+			recommendationsBusy.SetBinding (ActivityIndicator.IsRunningProperty, new Binding ("IsBusy"));
+			recommendationsSection.Children.Add (recommendationsBusy);
 			mainStack.Children.Add (recommendationsSection);
 
 			// Recent stories
@@ -261,7 +265,9 @@ namespace ObreRo.Views {
 			((IDataTemplate)recentStoryTemplate).LoadTemplate = recentStoryTemplateLoader.LoadDataTemplate;
 			recentStoriesCarousel.SetValue (ItemsView<Cell>.ItemTemplateProperty, recentStoryTemplate);
 			recentStoriesSection.Children.Add (recentStoriesCarousel);
-			recentStoriesSection.Children.Add (new ActivityIndicator ());
+			var recentStoriesBusy = new ActivityIndicator ();
+			recentStoriesBusy.SetBinding (ActivityIndicator.IsRunningProperty, new Binding ("IsBusy"));
+			recentStoriesSection.Children.Add (recentStoriesBusy);
 			mainStack.Children.Add (recentStoriesSection);
 
 			// Family opportunities

@@ -59,7 +59,9 @@ namespace ObreRo.Views {
 			// For example, with origin 0, ScrollY 250 and a large banner 200 tall, y is 250, so
 			// the small banner shows.
 			var shouldShow = y > bannerLarge.Height;
-			if (shouldShow && !bannerSmall.IsVisible) {
+			// A banner that is still hiding (its input already off) counts as hidden, so a show
+			// that comes in meanwhile brings it back.
+			if (shouldShow && (!bannerSmall.IsVisible || bannerSmall.InputTransparent)) {
 				bannerSmall.IsVisible = true;
 				bannerSmall.CancelAnimations ();
 				if (animate) {
@@ -68,6 +70,7 @@ namespace ObreRo.Views {
 					bannerSmall.TranslateTo (0, 0, 100));
 				}
 				// These final values also apply when the animation was cancelled or skipped.
+				bannerSmall.TranslationY = 0;
 				bannerSmall.Opacity = 1d;
 				bannerSmall.InputTransparent = false;
 			}
@@ -79,10 +82,16 @@ namespace ObreRo.Views {
 					bannerSmall.FadeTo (0d, 100),
 					bannerSmall.TranslateTo (0, -bannerSmall.Height, 100));
 				}
-				bannerSmall.Opacity = 0d;
-				bannerSmall.IsVisible = false;
+				// A show that came in during the animation turned input back on; the banner then
+				// stays shown.
+				if (bannerSmall.InputTransparent) {
+					bannerSmall.Opacity = 0d;
+					bannerSmall.IsVisible = false;
+				}
 			}
-			isBusy = false;
+			// A forced call runs inside a busy one, which clears the flag when it ends.
+			if (!force)
+				isBusy = false;
 		}
 
 		object oldSource;
