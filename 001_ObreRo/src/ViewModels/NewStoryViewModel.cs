@@ -67,9 +67,10 @@ namespace ObreRo.ViewModels
                             if (accountOpportunities != null)
                             {
                                 // Only opportunities the current user has completed can be linked
-                                // to a story. Entries for other users on the account are skipped.
+                                // to a story. Entries for other users on the account, or with no list,
+                                // are skipped.
                                 UserOpportunities = accountOpportunities
-                                    .Where(x => x.UserId == _currentUserProfile.UserId)
+                                    .Where(x => x.UserId == _currentUserProfile.UserId && x.Opportunities != null)
                                     .SelectMany(x => x.Opportunities)
                                     .Where(x => x?.RegistrationStatus == RegistrationStatus.Completed)
                                     .Select(x => new OpportunityViewModel(x, _currentUserProfile)
