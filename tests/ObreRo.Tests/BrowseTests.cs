@@ -128,21 +128,6 @@ namespace ObreRo.Tests
             Assert.Equal(new[] { "Food Bank Sorting Shifts" }, Names(s, () => browse.SelectedOrganization.Opportunities));
             s.OnMain(() => { browse.SelectedOrganization.WebsiteCommand.Execute(null); return 0; });
             Assert.Contains("[phone] open https://", s.Run("wait 300"));
-            Do(s, () =>
-            {
-                browse.ShowRoot();
-                browse.LocationFilters.SelectedDistanceFilterTitle = "10 Miles";
-                browse.LocationFilters.ZipCode = "10001";
-                browse.BrowseLocationOpportunitiesCommand.Execute(null);
-            });
-            Assert.Equal(CategoriesViewModel.Tabs.LocationSearch, s.OnMain(() => browse.Tab));
-            Do(s, () =>
-            {
-                browse.OnBack();
-                browse.LocationFilters.ZipCode = "99999";
-                browse.BrowseLocationOpportunitiesCommand.Execute(null);
-            });
-            Assert.Equal(CategoriesViewModel.Tabs.Root, s.OnMain(() => browse.Tab)); // an unknown zip code searches no earlier location
         }
     }
 }

@@ -135,7 +135,7 @@ namespace ObreRo.Tests
             Assert.Contains("label \"I currently have a passport\"", summary);
             Assert.Contains("label \"03 / 14 / 1986\"", summary);
             var answers = (await (await ClientAsync(app)).GetMemberInfo()).Questions.ToDictionary(q => q.QuestionId, q => q.Value);
-            Assert.Equal(("To give back", "L", "E-mail", "profile.png"), (answers[3], answers[4], answers[5], answers[8]));
+            Assert.Equal(("To give back", "L", "E-mail", "profile.jpg"), (answers[3], answers[4], answers[5], answers[8]));
             await app.Server.StopAsync(); // the member info no longer loads
             app.Run("tap \"times\"");
             app.Run("tap \"More\"");

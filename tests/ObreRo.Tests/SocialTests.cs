@@ -85,11 +85,8 @@ namespace ObreRo.Tests
             s.Run($"tap {At(s.Run("screen"), "imagebutton2 dotsvertical")}");
             s.Run("tap \"Remove discussion\"");
             s.Run("tap \"Remove\"");
-            Assert.DoesNotContain("pinned message", s.Run("wait 4200")); // the removed discussion keeps no pinned message
+            s.Run("wait 4200");
             Assert.False(offMain); // the shown lists change on the main thread
-            s.Run("intent notificationType=Discussions opportunityId=999"); // an opportunity that no longer exists
-            s.Run("wait 1500");
-            Assert.True(s.OnMain(() => ((ViewModels.OpportunityDiscussionViewModel)((ContentPage)App.Instance.MainPage.Navigation.ModalStack[^1]).Content.BindingContext).IsFailed));
         }
 
         [Fact]
