@@ -232,8 +232,7 @@ namespace RalviRix.Mobile.Api.Client
         {
             var client = new RestClient(ApiUrl);
             var request = CreateRequest($"v1/account/memberinfo/{formResponseGuid}/files/{filename}", Method.GET);
-            var bytes = client.DownloadData(request);
-            return bytes;
+            return client.DownloadData(request);
         }
 
         public async Task<SimpleApiResultDTO> UpdateMemberInfo(QuestionnaireResponseDTO model)
@@ -319,10 +318,10 @@ namespace RalviRix.Mobile.Api.Client
         {
             // The counter only numbers these log lines. It is not synchronized across concurrent
             // calls.
-            Console.WriteLine($"Fetching Categories... {c++}");
+            Console.WriteLine($"Fetching Categories... {categoriesFetchNumber++}");
             return await RequestAsync<List<CategoryDTO>>($"v1/categories");
         }
-		int c = 1;
+		int categoriesFetchNumber = 1;
 		#region API request implementations
 		/// <summary>
 		/// Returns the raw response, or null when the call threw, returned 410, or returned 401.
@@ -460,9 +459,9 @@ namespace RalviRix.Mobile.Api.Client
 
 
               }
-                catch (Exception outerException)
+                catch (Exception ex)
                {
-                    Log($"Exception while executing task: {outerException}");
+                    Log($"Exception while executing task: {ex}");
 
                 }
                 finally
@@ -518,8 +517,7 @@ namespace RalviRix.Mobile.Api.Client
 
         RestClient CreateClient(string url)
         {
-            var client = new RestClient(url);
-            return client;
+            return new RestClient(url);
         }
 
         /// <summary>
@@ -760,7 +758,7 @@ namespace RalviRix.Mobile.Api.Client
 
         public async Task<StoryDTO> UpdateStoryAsync(int storyId, string title, string message, List<StoryImageDTO> mediaArray = null)
         {
-            var foobar =  await RequestAsync<StoryDTO>($"v1/stories/{{storyId}}", Method.PUT, buildRequest: request =>
+            return await RequestAsync<StoryDTO>($"v1/stories/{{storyId}}", Method.PUT, buildRequest: request =>
             {
                 request.AddUrlSegment("storyId", storyId);
                 request.AddJsonBody(new AddStoryDTO
@@ -770,7 +768,6 @@ namespace RalviRix.Mobile.Api.Client
                     Media = mediaArray
                 });
             });
-            return foobar;
         }
         
         public async Task<StoryImageDTO> PostNewStoryImageAsync(string file)
@@ -814,7 +811,7 @@ namespace RalviRix.Mobile.Api.Client
             return await RequestAsync<SimpleApiResultDTO>($"v1/stories/{storyId}/comments/{{commentId}}", Method.DELETE, buildRequest: request =>
             {
                 request.AddUrlSegment(nameof(storyId), storyId);
-                request.AddUrlSegment(nameof(commentId), commentId);;
+                request.AddUrlSegment(nameof(commentId), commentId);
             });
         }
 
