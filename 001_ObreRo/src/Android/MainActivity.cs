@@ -131,7 +131,7 @@ namespace ObreRo.Android
              };
             // On API 33 and above, the notification permission is requested at every start until
             // granted. The result comes back through OnRequestPermissionsResult.
-            if ((int)Build.VERSION.SdkInt >= 33) // (int)BuildVersionCodes.Tiramisu 33
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Tiramisu)
             {
                 if (CheckSelfPermission(global::Android.Manifest.Permission.PostNotifications) != Permission.Granted)
                 {
@@ -161,8 +161,7 @@ namespace ObreRo.Android
             if (service != null)
             {
                 // The result object is turned into the token string stored on the push service.
-                var res = result.ToString();
-                service.Token = res;
+                service.Token = result.ToString();
             }
         }
 
@@ -200,13 +199,13 @@ namespace ObreRo.Android
                 // Always process on the main thread to safely use MessagingCenter
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    var opportunityId = intent.GetStringExtra("opportunityId") ?? null;
-                    var opportunityName = intent.GetStringExtra("opportunityName") ?? null;
-                    var storyId = intent.GetStringExtra("storyId") ?? null;
-                    var notificationType = intent.GetStringExtra("notificationType") ?? null;
+                    var opportunityId = intent.GetStringExtra("opportunityId");
+                    var opportunityName = intent.GetStringExtra("opportunityName");
+                    var storyId = intent.GetStringExtra("storyId");
+                    var notificationType = intent.GetStringExtra("notificationType");
                     Console.WriteLine("Debug-- ProcessNotificationActions " + notificationType + " " + opportunityId + " " + storyId);
                     // A missing extra gives null, which Enum.TryParse rejects.
-                    if (Enum.TryParse(notificationType, out PushNotificationType notifications))
+                    if (Enum.TryParse(notificationType, out PushNotificationType pushNotificationType))
                     {
                         var pushService = DependencyService.Get<IPushNotificationService>();
                         if (int.TryParse(opportunityId, out int id) && id > 0)
@@ -215,7 +214,7 @@ namespace ObreRo.Android
                             {
                                 OpportunityId = id,
                                 OpportunityName = opportunityName,
-                                PushNotificationType = notifications,
+                                PushNotificationType = pushNotificationType,
                                 ShowToast = false
                             });
                         }
@@ -226,7 +225,7 @@ namespace ObreRo.Android
                                 pushService.FireNotificationReceived(new PushNotificationModel
                                 {
                                     StoryId = sid,
-                                    PushNotificationType = notifications,
+                                    PushNotificationType = pushNotificationType,
                                     ShowToast = false
                                 });
                             }
@@ -250,7 +249,7 @@ namespace ObreRo.Android
 
         private void CreateNotificationChannel()
         {
-            if ((int)global::Android.OS.Build.VERSION.SdkInt < 26)
+            if (global::Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.O)
             {
                 // Notification channels are new in API 26 (and not a part of the
                 // support library). There is no need to create a notification

@@ -21,8 +21,7 @@ namespace ObreRo.DataSources
         private volatile bool isLocked;
         private string GetPath()
         {
-            var path = System.IO.Path.Combine(FileSystem.CacheDirectory, fileName);
-            return path;
+            return System.IO.Path.Combine(FileSystem.CacheDirectory, fileName);
         }
 
         public void Clear()

@@ -71,13 +71,11 @@ namespace ObreRo.Services
                     ? PushNotificationPlatformType.iOS
                     : PushNotificationPlatformType.Android;
 
-                var result = await App.Instance.Client.RegisterDevice(new RegisterDeviceDTO
+                return await App.Instance.Client.RegisterDevice(new RegisterDeviceDTO
                 {
                     ExternalDeviceHandle = Token,
                     PlatformType = platformType
                 });
-
-                return result;                
             }
             catch(Exception ex)
             {
@@ -100,12 +98,10 @@ namespace ObreRo.Services
                 return RemoveDeviceResultDTO.Error("You must be logged in to register a device");
             }
 
-            var result = await App.Instance.Client.RemoveDevice(new RemoveDeviceDTO
+            return await App.Instance.Client.RemoveDevice(new RemoveDeviceDTO
             {                 
                 ExternalDeviceHandle = Token
             });
-
-            return result;
         }
     }
 }

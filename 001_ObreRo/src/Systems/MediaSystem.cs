@@ -44,7 +44,7 @@ namespace ObreRo.Systems
             try
             {
                 string[] buttons = new string[] { "Take a Photo", "Choose from Gallery" };
-                string choice = await (App.Instance as Xamarin.Forms.Application).MainPage.DisplayActionSheet("Choose an Image", "Cancel", null, buttons);
+                string choice = await App.Instance.MainPage.DisplayActionSheet("Choose an Image", "Cancel", null, buttons);
                 // DisplayActionSheet returns the Cancel label or null on dismissal, so anything
                 // not among the buttons counts as cancelled.
                 if (!buttons.Any(x => x == choice))
@@ -118,7 +118,7 @@ namespace ObreRo.Systems
             try
             {
                 string[] buttons = new string[] { "Take a Photo", "Choose from Gallery" };
-                string choice = await (App.Instance as Xamarin.Forms.Application).MainPage.DisplayActionSheet("Choose an Image", "Cancel", null, buttons);
+                string choice = await App.Instance.MainPage.DisplayActionSheet("Choose an Image", "Cancel", null, buttons);
                 if (!buttons.Any(x => x == choice))
                     return null;
 
@@ -208,7 +208,7 @@ namespace ObreRo.Systems
             var cts = new CancellationTokenSource();
             IMediaFile[] files = null;
             string[] buttons = new string[] { "Take a Photo", "Choose from Gallery" };
-            string choice = await (App.Instance as Xamarin.Forms.Application).MainPage.DisplayActionSheet("Choose an Image", "Cancel", null, buttons);
+            string choice = await App.Instance.MainPage.DisplayActionSheet("Choose an Image", "Cancel", null, buttons);
             if (buttons.All(x => x != choice))
                 return null;
 
@@ -259,15 +259,15 @@ namespace ObreRo.Systems
             try
             {
                 string[] buttons = new string[] { "Take a Photo", "Pick a Photo", "Pick a File" };
-                string choice = await (App.Instance as Xamarin.Forms.Application).MainPage.DisplayActionSheet("Upload", "Cancel", null, buttons);
+                string choice = await App.Instance.MainPage.DisplayActionSheet("Upload", "Cancel", null, buttons);
                 if (buttons.All(x => x != choice))
                     return null;
 
                 if (choice == buttons[0])
                 {
                     var cts = new CancellationTokenSource();
-                    var r = await TakePhoto(cts);
-                    return (await GetFilePaths(r));
+                    var files = await TakePhoto(cts);
+                    return (await GetFilePaths(files));
                 }
                 else if (choice == buttons[1])
                 {
@@ -280,8 +280,8 @@ namespace ObreRo.Systems
                     var result = await MediaGallery.PickAsync(options, cts.Token);
                     // Unlike PickPhotosAsync, there is no null check; a cancelled pick throws and
                     // is caught below, ending in null.
-                    var r = result.Files.ToArray();
-                    return (await GetFilePaths(r));
+                    var files = result.Files.ToArray();
+                    return (await GetFilePaths(files));
                 }
                 else if (choice == buttons[2])
                 {
@@ -290,8 +290,8 @@ namespace ObreRo.Systems
                     var result = await FilePicker.PickAsync(new PickOptions { PickerTitle = "Please select a file to upload" });
                     if (result != null)
                     {
-                        var r = new FileResult[] { result };
-                        return (await GetFilePaths(r));
+                        var files = new FileResult[] { result };
+                        return (await GetFilePaths(files));
                     }
                 }
             }

@@ -73,18 +73,18 @@ namespace ObreRo.Android.Renderers
 
             if (!string.IsNullOrWhiteSpace(Element.Source))
             {
-                var resourceDrawableManager = ResourceManager.GetDrawable(Resources, Element.Source);
+                var sourceDrawable = ResourceManager.GetDrawable(Resources, Element.Source);
 
                 // Mutated so the colour filter affects only this copy, not other users of the same
                 // drawable.
-                var drawable = resourceDrawableManager.Mutate();
+                var drawable = sourceDrawable.Mutate();
             
                 if (!Element.Foreground.IsDefault)
                 {
                     // Using the colour as both multiply and add factors turns the icon towards the
                     // foreground colour; alpha follows its A channel.
                     drawable.SetColorFilter(new global::Android.Graphics.LightingColorFilter(Element.Foreground.ToAndroid(), Element.Foreground.ToAndroid()));
-                    drawable.Alpha = (int)Element.Foreground.ToAndroid().A;
+                    drawable.Alpha = Element.Foreground.ToAndroid().A;
                 }
 
                 Control.SetImageDrawable(drawable);

@@ -80,11 +80,11 @@ namespace ObreRo.Android.Services
             // The success payload is expected to be a LoginResult; anything else gives null and
             // the AccessToken access below throws.
             Log(string.Format("Succeeded: {0}", (p0 as LoginResult)));
-            var lr = (p0 as LoginResult);
+            var loginResult = (p0 as LoginResult);
             // Kept so ToMeta can attach the token to the account built from the Graph response.
-            accessTokenString = lr.AccessToken.Token;
-            Log($"{lr.AccessToken.UserId} , {AccessToken.CurrentAccessToken}");
-            var request = GraphRequest.NewMeRequest(lr.AccessToken, this);
+            accessTokenString = loginResult.AccessToken.Token;
+            Log($"{loginResult.AccessToken.UserId} , {AccessToken.CurrentAccessToken}");
+            var request = GraphRequest.NewMeRequest(loginResult.AccessToken, this);
             var parameters = new Bundle();
             // Only these fields are requested, so the FacebookAccount built from the response can
             // hold no more than them.

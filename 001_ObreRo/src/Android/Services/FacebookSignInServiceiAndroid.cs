@@ -36,16 +36,16 @@ namespace ObreRo.Android.Services
 
         void HookEvents()
         {
-            var r = FacebookAndroid.Instance;
-            r.OnSignIn += OnSignIn;
-            r.OnFail += OnFail;
+            var facebook = FacebookAndroid.Instance;
+            facebook.OnSignIn += OnSignIn;
+            facebook.OnFail += OnFail;
         }
 
         void UnhookEvents()
         {
-            var r = FacebookAndroid.Instance;
-            r.OnSignIn -= OnSignIn;
-            r.OnFail -= OnFail;
+            var facebook = FacebookAndroid.Instance;
+            facebook.OnSignIn -= OnSignIn;
+            facebook.OnFail -= OnFail;
         }
         private void OnSignIn(FacebookAccount account)
         {
