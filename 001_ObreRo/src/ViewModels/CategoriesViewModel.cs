@@ -183,12 +183,12 @@ namespace ObreRo.ViewModels
             Tab = Tabs.SelectedOrganization;
         }
 
-        public void Dismiss(CategoryViewModel c)
+        public void Dismiss(CategoryViewModel category)
         {
             ShowRoot();
         }
 
-        public void Dismiss(OrganizationDetailsViewModel c)
+        public void Dismiss(OrganizationDetailsViewModel organization)
         {
             SelectedOrganization = null;
             Tab = Tabs.Organizations;

@@ -122,14 +122,12 @@ namespace ObreRo.ViewModels
             CanPin = commentDto.CanPin;
             IsPinned = commentDto.IsPinned;
 
-            var now = DateTime.Now;
-            now = now.ToUniversalTime();
+            var now = DateTime.Now.ToUniversalTime();
             DateCreatedHumanizedText = now.Subtract(DateCreated.ToUniversalTime()).TotalSeconds < 45 ? (DateTime.Now.Subtract(TimeSpan.FromSeconds(45))).ToUniversalTime().Humanize() : DateCreated.ToUniversalTime().Humanize();
-            var local = ProfileDataSource.Instance.GetLocal();
 
             // Read from the local profile at load time. If the user logs in later, ownership stays
             // stale until the comment is loaded again.
-            CurrentUserId = local.UserId;
+            CurrentUserId = ProfileDataSource.Instance.GetLocal().UserId;
         }
 
         private void LoadActions()
@@ -186,15 +184,15 @@ namespace ObreRo.ViewModels
             {
                 // Reads the reason from PromptDialogViewModel, so this command only works after
                 // OpenFlagCommentDialogCommand has assigned that property.
-                var flagContentAsync = await App.Instance.Client.FlagContentAsync(Id, FlaggedContentType.Comment,
+                var result = await App.Instance.Client.FlagContentAsync(Id, FlaggedContentType.Comment,
                     PromptDialogViewModel.PromptText);
 
                 // A null result and a failed result are both treated as failure. Only a flag
                 // failure shows the server's ErrorMessage.
-                if (flagContentAsync == null || flagContentAsync != null && !flagContentAsync.IsSuccess)
+                if (result == null || result != null && !result.IsSuccess)
                 {
                     App.Instance.DisplayAlert("Error",
-                        flagContentAsync?.ErrorMessage ?? "Could not flag the " + CommentTypeName + ".", "OK");
+                        result?.ErrorMessage ?? "Could not flag the " + CommentTypeName + ".", "OK");
                     return;
                 }
 
@@ -219,10 +217,10 @@ namespace ObreRo.ViewModels
         {
             try
             {
-                var blockContentAsync =
+                var result =
                     await App.Instance.Client.BlockContentAsync(Id, BlockedContentType.Comment);
 
-                if (blockContentAsync == null || blockContentAsync != null && !blockContentAsync.IsSuccess)
+                if (result == null || result != null && !result.IsSuccess)
                 {
                     App.Instance.DisplayAlert("Error", "Could not block the " + CommentTypeName + ".", "OK");
                     return;
@@ -257,9 +255,9 @@ namespace ObreRo.ViewModels
         {
             try
             {
-                var blockContentAsync = await App.Instance.Client.BlockContentAsync(UserId, BlockedContentType.User);
+                var result = await App.Instance.Client.BlockContentAsync(UserId, BlockedContentType.User);
 
-                if (blockContentAsync == null || blockContentAsync != null && !blockContentAsync.IsSuccess)
+                if (result == null || result != null && !result.IsSuccess)
                 {
                     App.Instance.DisplayAlert("Error", "Could not block the user.", "OK");
                     return;
@@ -292,9 +290,9 @@ namespace ObreRo.ViewModels
             {
                 // StoryId.Value throws InvalidOperationException when StoryId is null. Only
                 // ApiException is caught below, so this base delete only suits story comments.
-                var deleteStoryCommentAsync = await App.Instance.Client.DeleteStoryCommentAsync(StoryId.Value, Id);
+                var result = await App.Instance.Client.DeleteStoryCommentAsync(StoryId.Value, Id);
 
-                if (deleteStoryCommentAsync == null || deleteStoryCommentAsync != null && !deleteStoryCommentAsync.IsSuccess)
+                if (result == null || result != null && !result.IsSuccess)
                 {
                     App.Instance.DisplayAlert("Error", "Could not remove the " + CommentTypeName + ".", "OK");
                     return;

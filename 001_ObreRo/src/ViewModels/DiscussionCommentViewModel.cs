@@ -199,10 +199,10 @@ namespace ObreRo.ViewModels
         {
             try
             {
-                var deleteDiscussionCommentAsync =
+                var result =
                     await App.Instance.Client.DeleteDiscussionCommentAsync(ProjectId.Value, Id);
 
-                if (deleteDiscussionCommentAsync == null || deleteDiscussionCommentAsync != null && !deleteDiscussionCommentAsync.IsSuccess)
+                if (result == null || result != null && !result.IsSuccess)
                 {
                     App.Instance.DisplayAlert("Error", "Could not remove the " + CommentTypeName + ".", "OK");
                     return;
@@ -250,10 +250,10 @@ namespace ObreRo.ViewModels
         {
             try
             {
-                var toggleDiscussionCommentPinAsync =
+                var result =
                     await App.Instance.Client.ToggleDiscussionCommentPinAsync(ProjectId.Value, Id);
 
-                if (toggleDiscussionCommentPinAsync == null || toggleDiscussionCommentPinAsync != null && !toggleDiscussionCommentPinAsync.IsSuccess)
+                if (result == null || result != null && !result.IsSuccess)
                 {
                     // IsPinned still holds the state from before the toggle, so "unpin" here means
                     // the comment was pinned.

@@ -159,9 +159,9 @@ namespace ObreRo.ViewModels
 		{
             // The listeners are iterated over a copy so that one can unregister itself while being
             // invoked. The first one returning true consumes the back press.
-            foreach (var b in BackButtonListeners.ToArray())
+            foreach (var listener in BackButtonListeners.ToArray())
             {
-                if (b.Invoke())
+                if (listener.Invoke())
                 {
                     return true;
                 }
@@ -200,7 +200,7 @@ namespace ObreRo.ViewModels
 			}
 			else
 			{
-				((global::Android.App.Activity)ObreRo.Android.MainActivity.Instance).MoveTaskToBack(true);
+				ObreRo.Android.MainActivity.Instance.MoveTaskToBack(true);
 				return base.OnBack();
 			}
 		}
@@ -258,10 +258,10 @@ namespace ObreRo.ViewModels
 
 		public async Task RefreshUserProfile()
 		{
-			var p = await ProfileDataSource.Instance.GetAsync();
+			var profile = await ProfileDataSource.Instance.GetAsync();
 			// The posting permission is persisted in settings on every profile refresh, including
 			// when it is null.
-			UpdateContentPostingPermission(p.AllowedContentPosting);
+			UpdateContentPostingPermission(profile.AllowedContentPosting);
 
 			var pushService = DependencyService.Get<IPushNotificationService>();
 			if (pushService != null)

@@ -121,7 +121,7 @@ namespace ObreRo.ViewModels
                 {
                     // On edit, the opportunity is not resent. Images that are already uploaded are
                     // sent by MediaId, and new local files are sent by path.
-                    bgTaskService.DoCreateOrUpdateStoryRequest((int) StoryId, Title, message, null,
+                    bgTaskService.DoCreateOrUpdateStoryRequest(StoryId, Title, message, null,
                         ImageItems.Select(i => i.Item.MediaId == null ? i.Item.Url : i.Item.MediaId.ToString())
                             .ToArray());
 

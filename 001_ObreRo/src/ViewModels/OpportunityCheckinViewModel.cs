@@ -101,7 +101,7 @@ namespace ObreRo.ViewModels
                             subtitle = opportunity.TimePeriodText;
                         }
                     }
-                };
+                }
             }
 
             // Values are computed locally and assigned together, then one property update is

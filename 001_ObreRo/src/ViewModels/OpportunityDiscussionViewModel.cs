@@ -518,11 +518,11 @@ namespace ObreRo.ViewModels
 
             if (choice == actions[0])
             {
-                OpenDeleteCommentDialogCommand();
+                OpenDeleteDiscussionDialogCommand();
             }
         });
 
-        public void OpenDeleteCommentDialogCommand()
+        public void OpenDeleteDiscussionDialogCommand()
         {
             OpenSidebarDialog(new PromptDialogViewModel
             {

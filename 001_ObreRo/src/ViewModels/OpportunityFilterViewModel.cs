@@ -517,11 +517,11 @@ namespace ObreRo.ViewModels
             // ToFilterAsync then reads those same values.
             Load(filters);
             OnBack();
-            var result = ChangeAction;
-            if (result != null)
+            var changeAction = ChangeAction;
+            if (changeAction != null)
             {
                 var finalFilters = await ToFilterAsync();
-                result(finalFilters);
+                changeAction(finalFilters);
             }
         });
 
@@ -529,11 +529,11 @@ namespace ObreRo.ViewModels
         public Command ApplyCommand => new Command(async () =>
         {
             OnBack();
-            var result = ChangeAction;
-            if (result != null)
+            var changeAction = ChangeAction;
+            if (changeAction != null)
             {
                 var finalFilters = await ToFilterAsync();
-                result(finalFilters);
+                changeAction(finalFilters);
             }
         });
 
@@ -676,8 +676,8 @@ namespace ObreRo.ViewModels
                 {
                     foreach (var tag in category.Question.Items)
                     {
-                        var checkedtag = (CategoryTagDTO)tag.Tag;
-                        tag.IsChecked = filters.CustomCategoryIds.Contains(checkedtag.TagId);
+                        var categoryTag = (CategoryTagDTO)tag.Tag;
+                        tag.IsChecked = filters.CustomCategoryIds.Contains(categoryTag.TagId);
                     }
 
                     // The category that the screen was opened for is disabled so its fixed tag

@@ -81,7 +81,7 @@ namespace ObreRo.ViewModels
         /// Any change to a single option drops out of "all" mode. It does not switch back on when
         /// every option ends up chosen.
         /// </summary>
-        void SelectionChangeAction(SelectableProjectScheduleTimeSlotViewModel c)
+        void SelectionChangeAction(SelectableProjectScheduleTimeSlotViewModel option)
         {
             if (IsAllSelected)
             {

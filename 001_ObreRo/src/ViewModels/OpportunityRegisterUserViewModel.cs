@@ -99,7 +99,7 @@ namespace ObreRo.ViewModels
                 
                 // This is a reference comparison against the master DTO, so anything else is
                 // treated as the opportunity questionnaire.
-                if ((object)vm.Model == masterQuestionnaire)
+                if (vm.Model == masterQuestionnaire)
                 {
                     MasterQuestionnaire = vm;
                 }

@@ -424,9 +424,9 @@ namespace ObreRo.ViewModels
 								}
 								else
 								{
-									var userCount = NextUser();
+									var userIncrement = NextUser();
 
-									if (userCount == false)
+									if (userIncrement == false)
 									{
 										Tab = Tabs.Summary;
 									}
@@ -456,9 +456,9 @@ namespace ObreRo.ViewModels
 								if (goAhead == false)
 								{
 
-									var userCount = NextUser();
+									var userIncrement = NextUser();
 
-									if (userCount == false)
+									if (userIncrement == false)
 									{
 										Tab = Tabs.Summary;
 									}
@@ -537,7 +537,6 @@ namespace ObreRo.ViewModels
 					.ToList();
 
 				var hasAtLeastOneEnabled = false;
-				var userI = 0;
 				foreach (var user in Users)
 				{
 					// Preselects only the first person who can register.
@@ -550,7 +549,6 @@ namespace ObreRo.ViewModels
 					{
 						user.Questionnaire.OnEditModeChange += Questionnaire_OnEditModeChange;
 					}
-					userI++;
 				}
 
 				IsSingleUser = Users.Count == 1;
@@ -637,19 +635,19 @@ namespace ObreRo.ViewModels
 		/// </summary>
 		void RemoveUser(OpportunityRegisterUserViewModel user)
 		{
-			var selectedUsers = SelectedUsers.Count;
-			if (selectedUsers == 0)
+			var selectedUserCount = SelectedUsers.Count;
+			if (selectedUserCount == 0)
 			{
 				user.IsSelected = true;
 				App.Instance.DisplayAlert("Error", "At least one user must participate.", "OK");
 				return;
 			}
-			if (selectedUsers == 1)
+			if (selectedUserCount == 1)
 			{
 				SelectedUsers[0].IsRemovable = false;
 			}
 			// Moves the current attendee to the last remaining one so SelectedUser stays in range.
-			SelectedUserIndex = selectedUsers - 1;
+			SelectedUserIndex = selectedUserCount - 1;
 			UpdateProperties();
 		}
 

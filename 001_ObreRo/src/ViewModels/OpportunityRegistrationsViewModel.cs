@@ -23,11 +23,11 @@ namespace ObreRo.ViewModels
         /// Takes the schedule whose check-in is open now and that starts first, checked against UTC
         /// time at each read.
         /// </summary>
-        public OpportunityRegistrationScheduleViewModel CurrentCheckInRegistrationSchedule => Registrations?.SelectMany(r => r.Schedules)?.Where(x => x.Schedule != null && CheckInExtensions.CheckInAvailable(x.Schedule, DateTime.UtcNow))?.OrderBy(r => r.Schedule.CheckInStart)?.FirstOrDefault() ?? null;
+        public OpportunityRegistrationScheduleViewModel CurrentCheckInRegistrationSchedule => Registrations?.SelectMany(r => r.Schedules)?.Where(x => x.Schedule != null && CheckInExtensions.CheckInAvailable(x.Schedule, DateTime.UtcNow))?.OrderBy(r => r.Schedule.CheckInStart)?.FirstOrDefault();
         /// <summary>
         /// Same rule as the schedule above, applied to the registrations themselves.
         /// </summary>
-        public OpportunityRegistrationViewModel CurrentCheckInRegistration => Registrations?.Where(x => x.Model != null && CheckInExtensions.CheckInAvailable(x.Model, DateTime.UtcNow))?.OrderBy(r => r.Model.CheckInStart)?.FirstOrDefault() ?? null;
+        public OpportunityRegistrationViewModel CurrentCheckInRegistration => Registrations?.Where(x => x.Model != null && CheckInExtensions.CheckInAvailable(x.Model, DateTime.UtcNow))?.OrderBy(r => r.Model.CheckInStart)?.FirstOrDefault();
         public List<OpportunityRegistrationViewModel> Registrations { get; set; } = new List<OpportunityRegistrationViewModel>();
 
         public OpportunityRegistrationsViewModel(OpportunityViewModel opportunity)

@@ -145,11 +145,11 @@ namespace ObreRo.ViewModels
 
             // Convert the opportunities into a list of Opportunity ViewModels
             UserId = account.UserId;
-            foreach (var a in account.Opportunities)
+            foreach (var opportunity in account.Opportunities)
             {
-                if (a is null)
+                if (opportunity is null)
                     continue;
-                Items.Add(new OpportunityViewModel(a, userProfile, null)
+                Items.Add(new OpportunityViewModel(opportunity, userProfile, null)
                 {
                     UserId = UserId
                 });

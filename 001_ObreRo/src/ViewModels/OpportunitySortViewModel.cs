@@ -53,12 +53,12 @@ namespace ObreRo.ViewModels
         }
 
         OpportunitySearchResultsViewModel _searchResultsViewModel;
-        ObservableCollection<SortItem> _item = new ObservableCollection<SortItem>();
+        ObservableCollection<SortItem> _items = new ObservableCollection<SortItem>();
         public ObservableCollection<SortItem> Items
         {
             get
             {
-                return _item;
+                return _items;
             }
         }
 
@@ -69,7 +69,7 @@ namespace ObreRo.ViewModels
         {
             get
             {
-                return _item
+                return _items
                     .Where(x => x.IsSelected)
                     .FirstOrDefault()?.SortBy;
             }
@@ -80,14 +80,14 @@ namespace ObreRo.ViewModels
             this._searchResultsViewModel = searchResultsViewModel;
 
             // The list order here is the display order and the tie-break order used by SortedBy.
-            _item.Add(new SortItem(SortOpportunitiesBy.Recommended, "Recommended"));
-            _item.Add(new SortItem(SortOpportunitiesBy.Newest, "Newest"));
-            _item.Add(new SortItem(SortOpportunitiesBy.Popular, "Popular"));
-            _item.Add(new SortItem(SortOpportunitiesBy.Upcoming, "Upcoming"));
-            _item.Add(new SortItem(SortOpportunitiesBy.Random, "Random"));
+            _items.Add(new SortItem(SortOpportunitiesBy.Recommended, "Recommended"));
+            _items.Add(new SortItem(SortOpportunitiesBy.Newest, "Newest"));
+            _items.Add(new SortItem(SortOpportunitiesBy.Popular, "Popular"));
+            _items.Add(new SortItem(SortOpportunitiesBy.Upcoming, "Upcoming"));
+            _items.Add(new SortItem(SortOpportunitiesBy.Random, "Random"));
             // One sort at a time: selecting an item clears the others.
-            foreach (var item in _item)
-                item.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(SortItem.IsSelected) && item.IsSelected) foreach (var other in _item.Where(x => x != item)) other.IsSelected = false; };
+            foreach (var item in _items)
+                item.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(SortItem.IsSelected) && item.IsSelected) foreach (var other in _items.Where(x => x != item)) other.IsSelected = false; };
 
             Load();
         }
@@ -105,7 +105,7 @@ namespace ObreRo.ViewModels
             }
 
             var sortBy = _searchResultsViewModel.SortByWithDefault;
-            var sortItem = _item.Where(item => item.SortBy == sortBy).FirstOrDefault();
+            var sortItem = _items.Where(item => item.SortBy == sortBy).FirstOrDefault();
             if (sortItem != null)
             {
                 sortItem.IsSelected = true;

@@ -14,7 +14,7 @@ namespace ObreRo.ViewModels
         /// <summary>
         /// Set once this member's removal succeeds, so further remove taps do nothing.
         /// </summary>
-        bool isDead;
+        bool isRemoved;
 
         public RalviRix.Mobile.Models.Account.FamilyMemberDTO Model
         {
@@ -96,7 +96,7 @@ namespace ObreRo.ViewModels
                 return new(async () =>
                 {
                     // Also blocks a second tap while a removal is in progress.
-                    if (isDead || Status != TaskStatuses.Success)
+                    if (isRemoved || Status != TaskStatuses.Success)
                         return;
 
                     try
@@ -109,7 +109,7 @@ namespace ObreRo.ViewModels
 
                         if (success)
                         {
-                            isDead = true;
+                            isRemoved = true;
                             await Parent.TriggerUpdateAsync();
                             Parent.UpdateProperties();
                         }

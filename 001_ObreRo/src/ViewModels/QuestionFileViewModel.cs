@@ -72,16 +72,16 @@ namespace ObreRo.ViewModels
                 // the name.
                 return new Xamarin.Forms.Command(async () =>
                 {
-                    var fileComponents = await MediaSystem.Instance.GetImageAsync();
-                    if (fileComponents == null) return;
-                    if (File.Exists(fileComponents))
-                        FileName = Path.GetFileName(fileComponents);
+                    var imagePath = await MediaSystem.Instance.GetImageAsync();
+                    if (imagePath == null) return;
+                    if (File.Exists(imagePath))
+                        FileName = Path.GetFileName(imagePath);
                     else
-                        FileName = fileComponents;
-                    Url = fileComponents;
+                        FileName = imagePath;
+                    Url = imagePath;
                     // Base64 is read before the preview and property refresh so that a later
                     // submit sends the same file that is displayed.
-                    Base64 = await MediaSystem.Instance.LoadBase64Async(fileComponents);
+                    Base64 = await MediaSystem.Instance.LoadBase64Async(imagePath);
                     // Camera results are always treated as images, unlike PickFileCommand which
                     // only builds a preview for image extensions.
                     FileImageSource = Xamarin.Forms.ImageSource.FromFile(Url);

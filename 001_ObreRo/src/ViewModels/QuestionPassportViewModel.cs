@@ -156,12 +156,12 @@ namespace ObreRo.ViewModels
             {
                 return new Xamarin.Forms.Command(async () =>
                 {
-                    var fileComponents = await MediaSystem.Instance.GetImageAsync();
-                    if (fileComponents == null) return;
+                    var imagePath = await MediaSystem.Instance.GetImageAsync();
+                    if (imagePath == null) return;
                     // Only an existing local file is accepted; any other picker result is dropped
                     // without changing the image.
-                    if(File.Exists(fileComponents))
-                        PassportImageUrl = fileComponents;
+                    if(File.Exists(imagePath))
+                        PassportImageUrl = imagePath;
 
                     UpdateProperties();
                 });

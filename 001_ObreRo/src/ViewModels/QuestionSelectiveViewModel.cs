@@ -169,7 +169,7 @@ namespace ObreRo.ViewModels
 			UpdateProperties(false);
 		}
 
-		public void SelectAction(QuestionSelectiveItemViewModel c)
+		public void SelectAction(QuestionSelectiveItemViewModel item)
 		{
 			UpdateUI();
 		}

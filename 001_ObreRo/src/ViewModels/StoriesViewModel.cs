@@ -83,13 +83,13 @@ namespace ObreRo.ViewModels
                         return;
                     }
 
-                    var opps = result.Results.Select(storyDto => new StoryViewModel(storyDto)
+                    var stories = result.Results.Select(storyDto => new StoryViewModel(storyDto)
                     {
                         Parent = this,
                         RefreshParentCallback = Refresh
                     });
 
-                    Items.InsertRange(opps);
+                    Items.InsertRange(stories);
                     page++;
                 }
                 else

@@ -343,8 +343,8 @@ namespace ObreRo.ViewModels
             NewComment = "";
             ShowSideBarCommand.Execute(null);
 
-            // This assignment is to the same instance; with ManualUpdate it is likely meant to
-            // nudge bindings, but the shown code does not confirm any effect.
+            // Assigns the same instance back to Comments; the property raises no change
+            // notification of its own.
             Comments = Comments;
         });
 
@@ -359,9 +359,7 @@ namespace ObreRo.ViewModels
             {
                 Status = TaskStatuses.Loading;
 
-                SimpleApiResultDTO resultDto = null;
-
-                resultDto = await App.Instance.Client.PostNewCommentAsync(Id, NewComment);
+                SimpleApiResultDTO resultDto = await App.Instance.Client.PostNewCommentAsync(Id, NewComment);
 
                 if (resultDto == null || resultDto is not null and { IsSuccess: false })
                 {
