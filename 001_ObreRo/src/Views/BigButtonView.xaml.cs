@@ -37,7 +37,7 @@ namespace ObreRo.Views
 
         public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value); } }
         public ICommand Command { get { return (ICommand)GetValue(CommandProperty); } set { SetValue(CommandProperty, value); } }
-        public object CommandParameter { get { return (object)GetValue(CommandParameterProperty); } set { SetValue(CommandParameterProperty, value); } }
+        public object CommandParameter { get { return GetValue(CommandParameterProperty); } set { SetValue(CommandParameterProperty, value); } }
         public ImageSource BeforeImageSource { get { return (ImageSource)GetValue(BeforeImageSourceProperty); } set { SetValue(BeforeImageSourceProperty, value); } }
         public ImageSource AfterImageSource { get { return (ImageSource)GetValue(AfterImageSourceProperty); } set { SetValue(AfterImageSourceProperty, value); } }
 

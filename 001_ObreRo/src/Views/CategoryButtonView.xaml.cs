@@ -98,7 +98,7 @@ namespace ObreRo.Views
         {
             get
             {
-                return (object)GetValue(CommandParameterProperty);
+                return GetValue(CommandParameterProperty);
             }
             set
             {

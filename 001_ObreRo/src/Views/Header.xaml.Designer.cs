@@ -18,14 +18,14 @@ namespace ObreRo.Views {
             InitializeComponent();
         }
         
-        public static readonly global::Xamarin.Forms.BindableProperty TransparentProperty = global::Xamarin.Forms.BindableProperty.Create("Transparent", typeof(bool), typeof(global::ObreRo.Views.Header), ((object)(true)), defaultBindingMode: global::Xamarin.Forms.BindingMode.OneWay, propertyChanged: (bindable, oldVal, newVal) => {
-            if (bindable is global::RedCorners.Forms.ContentView2 path && newVal is bool transparent) {
+        public static readonly global::Xamarin.Forms.BindableProperty TransparentProperty = global::Xamarin.Forms.BindableProperty.Create("Transparent", typeof(bool), typeof(global::ObreRo.Views.Header), true, defaultBindingMode: global::Xamarin.Forms.BindingMode.OneWay, propertyChanged: (bindable, oldVal, newVal) => {
+            if (bindable is global::RedCorners.Forms.ContentView2 view && newVal is bool transparent) {
                 if (!(transparent)) {
                     object accent;
-                    path.BackgroundColor = ((global::Xamarin.Forms.Application.Current.Resources.TryGetValue("Accent2", out accent)) ? ((global::Xamarin.Forms.Color)(accent)) : global::Xamarin.Forms.Color.White);
+                    view.BackgroundColor = ((global::Xamarin.Forms.Application.Current.Resources.TryGetValue("Accent2", out accent)) ? ((global::Xamarin.Forms.Color)(accent)) : global::Xamarin.Forms.Color.White);
                 }
                 else {
-                    path.ClearValue(global::Xamarin.Forms.VisualElement.BackgroundColorProperty);
+                    view.ClearValue(global::Xamarin.Forms.VisualElement.BackgroundColorProperty);
                 }
             }
         });

@@ -23,8 +23,7 @@ namespace ObreRo.Views
         {
             if (ItemsSource is IInfiniteScrolling i)
             {
-                var item = e.Item;
-                if (i.NeedToLoadMore(item))
+                if (i.NeedToLoadMore(e.Item))
                 {
                     // do not await. We don't care result
                     Task.Run(i.LoadMoreAsync);

@@ -5,14 +5,14 @@ namespace ObreRo.Views
 {
     public partial class MyRegistrationsForOpportunityView : ContentView2
     {
-        private sealed partial class au
+        private sealed partial class RegistrationCardTemplateLoader
         {
             internal MyRegistrationsForOpportunityView root;
             internal object[] parentValues;
         }
 
-        // The schedule rows of the card (av in MyRegistrationsForOpportunityView.cs) are RegistrationTemplate rows.
-        private sealed class av
+        // The schedule rows of the card (ScheduleTemplateLoader in MyRegistrationsForOpportunityView.cs) are RegistrationTemplate rows.
+        private sealed class ScheduleTemplateLoader
         {
             internal MyRegistrationsForOpportunityView root;
             internal object[] parentValues;

@@ -5,7 +5,7 @@ using Xamarin.Forms;
 
 namespace ObreRo.Views {
     public partial class MyRegistrationsForOpportunityView : global::RedCorners.Forms.ContentView2 {
-        private sealed partial class au {
+        private sealed partial class RegistrationCardTemplateLoader {
             /// <summary>
             /// Builds one card per item. Resources are looked up here, so "Not", "HasValue", "And"
             /// and the style, colour and font-size keys must resolve through parentValues or the
@@ -235,7 +235,7 @@ namespace ObreRo.Views {
                 // list itself is only shown for repeating opportunities.
                 schedules.SetBinding(BindableLayout.ItemsSourceProperty, "VisibleSchedules");
                 schedules.SetBinding(VisualElement.IsVisibleProperty, "IsRepeating");
-                var scheduleLoader = new av { root = root };
+                var scheduleLoader = new ScheduleTemplateLoader { root = root };
                 var scheduleTemplate = new DataTemplate(scheduleLoader.LoadDataTemplate);
                 // The schedule template gets this template's new elements first, ahead of the
                 // inherited chain, so its resource lookups search the nearest elements before the

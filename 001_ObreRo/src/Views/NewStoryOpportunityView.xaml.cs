@@ -54,9 +54,9 @@ namespace ObreRo.Views
         returnType: typeof(bool),
         declaringType: typeof(NewStoryOpportunityView),
         defaultValue: true,
-        defaultBindingMode: BindingMode.TwoWay, propertyChanged: (bindable, value, newValue) =>
+        defaultBindingMode: BindingMode.TwoWay, propertyChanged: (bindable, oldValue, newValue) =>
         {
-            Console.WriteLine($"Debug-- IsEditable {value} {newValue}");
+            Console.WriteLine($"Debug-- IsEditable {oldValue} {newValue}");
         });
     }
 }

@@ -6,9 +6,9 @@ namespace ObreRo.Views
 {
     public partial class NewStoryPage : RedCorners.Forms.ContentPage2
     {
-        object LoadImageItemTemplate() => new aw { root = this }.LoadDataTemplate();
+        object LoadImageItemTemplate() => new ImageItemTemplateLoader { root = this }.LoadDataTemplate();
 
-        private sealed partial class aw
+        private sealed partial class ImageItemTemplateLoader
         {
             internal NewStoryPage root;
 

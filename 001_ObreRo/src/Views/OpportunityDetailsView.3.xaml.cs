@@ -4,7 +4,7 @@ using Xamarin.Forms;
 namespace ObreRo.Views {
 
     public partial class OpportunityDetailsView : global::RedCorners.Forms.ContentView2 {
-        private sealed partial class be
+        private sealed partial class MeetingTemplateLoader
             {
             internal object[] parentValues;
 
@@ -39,16 +39,16 @@ namespace ObreRo.Views {
 
               // The casts on FindResource results throw if the resource holds another type, so
               // "FontSizeL" and "FontSizeM" must be doubles and the "Accent" keys must be Colors.
-              var label = new Label
+              var nameLabel = new Label
               {
                   FontAttributes = FontAttributes.Bold,
                   FontSize = (double) FindResource("FontSizeL"),
                   TextColor = (Color) FindResource("Accent4")
               };
-              label.SetBinding(Label.TextProperty, "Model.Name");
-              stackLayout.Children.Add(label);
+              nameLabel.SetBinding(Label.TextProperty, "Model.Name");
+              stackLayout.Children.Add(nameLabel);
 
-              var label2 = new Label
+              var dateLabel = new Label
               {
                   FontSize = (double) FindResource("FontSizeM"),
                   TextColor = (Color) FindResource("Accent4")
@@ -56,18 +56,18 @@ namespace ObreRo.Views {
               // The date and time lines share the "HasDate" binding so they show and hide
               // together. Their text bindings resolve against the same binding context, while the
               // name goes through "Model".
-              label2.SetBinding(VisualElement.IsVisibleProperty, "HasDate");
-              label2.SetBinding(Label.TextProperty, "DatePeriodText");
-              stackLayout.Children.Add(label2);
+              dateLabel.SetBinding(VisualElement.IsVisibleProperty, "HasDate");
+              dateLabel.SetBinding(Label.TextProperty, "DatePeriodText");
+              stackLayout.Children.Add(dateLabel);
 
-              var label3 = new Label
+              var timeLabel = new Label
               {
                   FontSize = (double) FindResource("FontSizeM"),
                   TextColor = (Color) FindResource("Accent6")
               };
-              label3.SetBinding(VisualElement.IsVisibleProperty, "HasDate");
-              label3.SetBinding(Label.TextProperty, "TimePeriodText");
-              stackLayout.Children.Add(label3);
+              timeLabel.SetBinding(VisualElement.IsVisibleProperty, "HasDate");
+              timeLabel.SetBinding(Label.TextProperty, "TimePeriodText");
+              stackLayout.Children.Add(timeLabel);
 
               grid.Children.Add(stackLayout);
               frame2.SetValue(ContentView.ContentProperty, grid);

@@ -15,7 +15,7 @@ namespace ObreRo.Views
             // Must run first; named elements from the markup are null until it returns.
             InitializeComponent();
             photos.ItemTemplate = CreateFileImageTemplate();
-            var meetingLoader = new be();
+            var meetingLoader = new MeetingTemplateLoader();
             var meetingTemplate = new DataTemplate(meetingLoader.LoadDataTemplate);
             meetingLoader.parentValues = new object[] { meetingTemplate, meetings, this };
             BindableLayout.SetItemTemplate(meetings, meetingTemplate);

@@ -44,9 +44,9 @@ namespace ObreRo.Views
                // The list is rotated 180 degrees so the newest comment is first in ItemsSource yet
                // drawn at the bottom; ScrollTo End on the first item therefore shows the newest
                // message.
-               var last = listview.ItemsSource.Cast<object>().FirstOrDefault();
-               if (last != null)
-                   listview.ScrollTo(last, ScrollToPosition.End, true);
+               var newest = listview.ItemsSource.Cast<object>().FirstOrDefault();
+               if (newest != null)
+                   listview.ScrollTo(newest, ScrollToPosition.End, true);
 
                previousOffset = 0;
            });

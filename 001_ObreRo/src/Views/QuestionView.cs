@@ -42,8 +42,7 @@ namespace ObreRo.Views
 			// A question type missing here leaves the previous Content in place.
 			if (views.TryGetValue(questionViewModel.Model.QuestionType, out var fn))
 			{
-				var view = fn();
-				Content = view;
+				Content = fn();
 			}
 		}
 	}

@@ -38,7 +38,7 @@ public partial class SmallButtonView : global::RedCorners.Forms.ContentView2
     /// <summary>Gets or sets the CommandParameter</summary>
     public object CommandParameter
     {
-        get { return (object)GetValue(CommandParameterProperty); }
+        get { return GetValue(CommandParameterProperty); }
         set { SetValue(CommandParameterProperty, value); }
     }
 

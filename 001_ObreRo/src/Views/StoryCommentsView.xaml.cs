@@ -29,16 +29,16 @@ namespace ObreRo.Views
             InitializeComponent();
             
             // Reacts only to CommentsCount changes, not to edits inside the list itself.
-            PropertyChanged += CommentList_CollectionChanged;
+            PropertyChanged += StoryCommentsView_PropertyChanged;
         }
 
-        void CommentList_CollectionChanged(object sender, PropertyChangedEventArgs e)
+        void StoryCommentsView_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == nameof(CommentsCount))
             {
                 // Scrolls to the last item so the newest comment is in view; with an empty list
                 // LastOrDefault gives null.
-                CommentList.ScrollTo(((IEnumerable) CommentList.ItemsSource).Cast<object>().LastOrDefault(), ScrollToPosition.Start, true);
+                CommentList.ScrollTo(CommentList.ItemsSource.Cast<object>().LastOrDefault(), ScrollToPosition.Start, true);
             }
         }
     }
