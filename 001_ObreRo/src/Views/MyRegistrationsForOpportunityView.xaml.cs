@@ -15,7 +15,7 @@ namespace ObreRo.Views
         {
             // Must run first; it builds the XAML tree and applies its bindings.
             InitializeComponent();
-            // Each registration is shown as the card built in MyRegistrationsForOpportunityView.cs.
+            // Each registration is shown as the card built in MyRegistrationsForOpportunityView.RegistrationCardTemplate.cs.
             var loader = new RegistrationCardTemplateLoader { root = this };
             var template = new DataTemplate(loader.LoadDataTemplate);
             loader.parentValues = new object[] { template, registrationsList, this };

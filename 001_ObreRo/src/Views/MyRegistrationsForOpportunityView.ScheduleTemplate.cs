@@ -11,7 +11,7 @@ namespace ObreRo.Views
             internal object[] parentValues;
         }
 
-        // The schedule rows of the card (ScheduleTemplateLoader in MyRegistrationsForOpportunityView.cs) are RegistrationTemplate rows.
+        // The schedule rows of the card (ScheduleTemplateLoader in MyRegistrationsForOpportunityView.RegistrationCardTemplate.cs) are RegistrationTemplate rows.
         private sealed class ScheduleTemplateLoader
         {
             internal MyRegistrationsForOpportunityView root;

@@ -15,7 +15,7 @@ namespace ObreRo.Views
     {
         HomeView @this;
 
-        // The template loaders of HomeView.cs hand each item to the factories below.
+        // The template loaders of HomeView.Layout.cs hand each item to the factories below.
         class TemplateLoader { internal object[] parentValues; internal HomeView root; }
         class UpcomingOpportunityTemplateLoader : TemplateLoader { internal object LoadDataTemplate() => root.CreateOpportunityCardTemplate().CreateContent(); }
         class RecommendationTemplateLoader : TemplateLoader { internal object LoadDataTemplate() => root.CreateOpportunityLargeCardTemplate().CreateContent(); }
