@@ -66,8 +66,8 @@ namespace ObreRo.Views {
 				bannerSmall.CancelAnimations ();
 				if (animate) {
 					await Task.WhenAll (
-					bannerSmall.FadeTo (1d, 100),
-					bannerSmall.TranslateTo (0, 0, 100));
+					bannerSmall.FadeTo (1d, Vars.AnimationDuration),
+					bannerSmall.TranslateTo (0, 0, Vars.AnimationDuration));
 				}
 				// These final values also apply when the animation was cancelled or skipped.
 				bannerSmall.TranslationY = 0;
@@ -79,8 +79,8 @@ namespace ObreRo.Views {
 				bannerSmall.CancelAnimations ();
 				if (animate) {
 					await Task.WhenAll (
-					bannerSmall.FadeTo (0d, 100),
-					bannerSmall.TranslateTo (0, -bannerSmall.Height, 100));
+					bannerSmall.FadeTo (0d, Vars.AnimationDuration),
+					bannerSmall.TranslateTo (0, -bannerSmall.Height, Vars.AnimationDuration));
 				}
 				// A show that came in during the animation turned input back on; the banner then
 				// stays shown.
